@@ -1,0 +1,118 @@
+using System;
+
+namespace Mathematics.MathEditor.Core
+{
+  /// <summary>
+  /// One caret position: an element plus a location or a character index within a leaf.
+  /// </summary>
+  public class SelectionPoint
+  {
+    public SelectionPoint(IMathTreeElement mathTreeElement, CaretLocations caretLocation, int index)
+    {
+      this.MathTreeElement = mathTreeElement;
+      Leaf mathTreeElement1 = this.MathTreeElement as Leaf;
+      // For a leaf the index wins over the given location: empty text gives Before, index 0 gives
+      // Before, index equal to the length gives After, anything else Custom. For "abc", index 3
+      // gives After.
+      if (mathTreeElement1 != null)
+      {
+        string str = mathTreeElement1.Value ?? "";
+        caretLocation = str.Length <= 0 ? CaretLocations.Before : (str.Length != index ? (index != 0 ? CaretLocations.Custom : CaretLocations.Before) : CaretLocations.After);
+      }
+      this.CaretLocation = caretLocation;
+      this.Index = index;
+    }
+
+    public SelectionPoint(IMathTreeElement mathTreeElement, CaretLocations caretLocation)
+      : this(mathTreeElement, caretLocation, SelectionPoint.getIndex(mathTreeElement, caretLocation))
+    {
+    }
+
+    /// <summary>
+    /// Index for a location: the text length for After on a non-empty leaf, 0 in every other case.
+    /// </summary>
+    private static int getIndex(
+      IMathTreeElement mathTreeElement,
+      CaretLocations caretLocation)
+    {
+      Leaf mathTreeElement1 = mathTreeElement as Leaf;
+      return mathTreeElement1 != null && !string.IsNullOrEmpty(mathTreeElement1.Value) ? (caretLocation != CaretLocations.After ? 0 : mathTreeElement1.Value.Length) : 0;
+    }
+
+    public SelectionPoint(IMathTreeElement element, int index)
+      : this(element, CaretLocations.Custom, index)
+    {
+    }
+
+    public IMathTreeElement MathTreeElement { get; private set; }
+
+    public CaretLocations CaretLocation { get; private set; }
+
+    public int Index { get; private set; }
+
+    /// <summary>
+    /// Absolute position is the element offset plus every ancestor offset; the result is one unit
+    /// wide and as tall as the element.
+    /// </summary>
+    public Rect GetCaretRect()
+    {
+      IMathTreeElement mathTreeElement1 = this.MathTreeElement;
+      if (mathTreeElement1 == null)
+        return Rect.Empty;
+      double xoffset = mathTreeElement1.XOffset;
+      double yoffset = mathTreeElement1.YOffset;
+      for (IMathTreeElement parent = this.MathTreeElement.Parent; parent != null; parent = parent.Parent)
+      {
+        xoffset += parent.XOffset;
+        yoffset += parent.YOffset;
+      }
+      Leaf mathTreeElement2 = mathTreeElement1 as Leaf;
+      if (mathTreeElement2 != null)
+      {
+        if (mathTreeElement2.IsEmptyLeaf)
+        {
+          // An empty leaf centres the caret, except a root, editable leaf with a watermark, where
+          // it stays at the left edge.
+          if (mathTreeElement2.Parent != null || mathTreeElement2.IsReadOnly || string.IsNullOrEmpty(mathTreeElement2.Watermark))
+            xoffset += mathTreeElement1.Size.Width / 2.0;
+        }
+        else
+        {
+          string str = mathTreeElement2.Value;
+          // Each character is measured alone, italic where Leaf.IsItalic says so, so kerning
+          // between characters is ignored. Index must not exceed the text length.
+          for (int index = 0; index < this.Index; ++index)
+          {
+            char ch = str[index];
+            FontStyle fontStyle = mathTreeElement2.FontStyle;
+            if (Leaf.IsItalic(ch))
+              fontStyle = FontStyle.Italic;
+            xoffset += (double) mathTreeElement2.GetWidth(Convert.ToString(ch), fontStyle);
+          }
+        }
+      }
+      else if (this.CaretLocation == CaretLocations.After)
+        xoffset += mathTreeElement1.Size.Width;
+      return new Rect(xoffset, yoffset, 1.0, mathTreeElement1.Size.Height);
+    }
+
+    public bool IsEmptyLeaf
+    {
+      get
+      {
+        Leaf mathTreeElement = this.MathTreeElement as Leaf;
+        return mathTreeElement != null && string.IsNullOrEmpty(mathTreeElement.Value);
+      }
+    }
+
+    /// <summary>
+    /// Compares by element reference, not by content.
+    /// </summary>
+    public bool IsIdenticalTo(SelectionPoint end)
+    {
+      if (end == null)
+        return false;
+      return this.CaretLocation == end.CaretLocation && this.MathTreeElement == end.MathTreeElement && this.Index == end.Index;
+    }
+  }
+}
