@@ -10,5 +10,7 @@ namespace Mathematics.MathEditor.Core
         Before,
 
         Custom,
+
+        Inside,
     }
 }

@@ -323,7 +323,7 @@ namespace Mathematics.MathEditor.Core
                 {
                     var secondLeaf = splitLeaf(this, index);
                     arguments.SetSelection((index > 0 ? (IMathTreeElement)secondLeaf : this), 0);
-                    return new EditCommandResult(true, new Row(this, new Operation(command == MathEditorCommands.InsertDiff ? OperationTypes.Diff : OperationTypes.Sum), secondLeaf), this);
+                    return new EditCommandResult(true, new Row(this, new Operation(command == MathEditorCommands.InsertDiff ? OperationTypes.Minus : OperationTypes.Plus), secondLeaf), this);
                 }
                 else if (command == MathEditorCommands.InsertPower || command == MathEditorCommands.InsertSquarePower)
                 {

@@ -46,6 +46,11 @@ namespace Mathematics.MathEditor.Core
             return c;
         }
 
+        public override IXmlElement SaveMathML()
+        {
+            throw new NotImplementedException();
+        }
+
         /// <summary>
         /// Typing onto a fraction line is never accepted.
         /// </summary>

@@ -73,6 +73,11 @@ namespace Mathematics.MathEditor.Core
 			return new RadicalSymbol();
 		}
 
+		public override IXmlElement SaveMathML()
+		{
+			throw new NotImplementedException();
+		}
+
         private void drawMathRoot(IDrawingContext dc, Brush brush, 
             Point topLinePointA, Point topLinePointB, Point downPoint, Point appendixPoint)
 		{
