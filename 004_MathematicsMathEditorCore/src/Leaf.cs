@@ -419,7 +419,7 @@ namespace Mathematics.MathEditor.Core
 
             if (string.IsNullOrEmpty(text))
             {
-                arguments.SetSelection(element, CaretLocations.Before);
+                arguments.SetSelection(element, CaretLocations.After);
                 return new EditCommandResult(true, element, this);
             }
 
@@ -440,7 +440,7 @@ namespace Mathematics.MathEditor.Core
                     arguments.SetSelection(secondLeaf, 0);
             }
             else
-                arguments.SetSelection(element, CaretLocations.Before);
+                arguments.SetSelection(element, CaretLocations.After);
 
             return new EditCommandResult(true, row, this);
         }

@@ -65,7 +65,7 @@ namespace Mathematics.MathEditor.Core
         /// elements fall back to the parent, then to Defaults.
         /// </summary>
         public Brush Foreground { get => foreground == null && Parent != null ? Parent.Foreground ?? Defaults.Foreground : foreground; set {
-                if (foreground != value)
+                if (foreground?.Color != value?.Color)
                 {
                     foreground = value;
                     RaiseChanged();
