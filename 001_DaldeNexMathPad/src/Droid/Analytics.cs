@@ -112,6 +112,15 @@ namespace DaldeNex.MathPad.Droid
         }
 
         /// <summary>
+        /// Records an event that no activity reports, in the crash log.
+        /// </summary>
+        /// <param name="event">The event text.</param>
+        public static void OnEvent(string @event)
+        {
+            Crashlytics.Instance.Core.Log(@event);
+        }
+
+        /// <summary>
         /// Reports that app couldn't find solution.
         /// </summary>
         /// <param name="activity">The activity with statement.</param>

@@ -60,7 +60,7 @@ namespace DaldeNex.MathPad.Droid
 				foreach (var chat in UserChatsCache) {
 					// Only the newest message per chat is needed to tell whether the cached
 					// messages are stale.
-					var chatInfoItem = Global.Api.GetUserChatInfo (chat.ChatId, maxResultCount: 1);
+					var chatInfoItem = Global.Api.GetUserChatInfo (chat.ChatId, lastMessageCount: 1);
 					chatInfoList.AddRange (chatInfoItem);
 				}
 

@@ -61,7 +61,7 @@ namespace DaldeNex.MathPad.Droid
             var chatName = _userChats.FirstOrDefault(e => e.ChatId == chatUser.ChatId);
             if (chatName != null)
             {
-                if (string.IsNullOrEmpty(chatName.Header) && chatName.PrivacyLevel == ChatPrivacyLevelsDto.Personal)
+                if (string.IsNullOrEmpty(chatName.Header) && chatName.PrivacyLevel == ChatPrivacyLevelsDto.Private)
                 {
                     // Writes the localized name back into the ChatDto, so later lookups see a
                     // non-empty Header.

@@ -232,11 +232,11 @@ namespace DaldeNex.MathPad.Droid
 
 		private void InitMathEditors()
 		{
-			_inputMathEditor = FindViewById<MathEditorLayout>(Resource.Id.mathEditorNonUiThread);
-			_problemMathEditor = FindViewById<MathEditorLayout>(Resource.Id.problemMathEditor);
+			_inputMathEditor = FindViewById<MathEditorLayout>(Resource.Id.main_input_math_editor);
+			_problemMathEditor = FindViewById<MathEditorLayout>(Resource.Id.problem_to_solve_layout);
 			_problemMathEditor.MathEditorView.IsReadOnly = true;
 
-			var submitButton = FindViewById<FloatingActionButton>(Resource.Id.fab);
+			var submitButton = FindViewById<FloatingActionButton>(Resource.Id.main_fab);
 			submitButton.Click += SubmitButton_Click;
 		}
 
@@ -246,7 +246,7 @@ namespace DaldeNex.MathPad.Droid
 			// _keyboardLayout true means minority_keyboard and false means minority_keyboard2.
 			// RestoreKeyboardKeyCode uses it to return from the alternative layout.
 			_keyboardLayout = true;
-			_keyboardView = (CustomKeyboardView)FindViewById(Resource.Id.keyboardView);
+			_keyboardView = (CustomKeyboardView)FindViewById(Resource.Id.main_custom_keyboard_view);
 			_keyboardView.Keyboard = keyboard;
 			_keyboardView.OnKeyboardActionListener = new MyKeyboardListener(this, OnKeyPressed);
 			_keyboardView.Visibility = ViewStates.Visible;

@@ -54,7 +54,7 @@ namespace DaldeNex.MathPad.Droid
 				};
 			_mathEditorView.SetBackgroundColor(Color.Transparent);
 			// A fresh editor starts with the caret after the empty root leaf.
-			_mathEditorView.Selection.SetSelection(_mathEditorView.MathTree, CaretLocations.AfterElement);
+			_mathEditorView.Selection.SetSelection(_mathEditorView.MathTree, CaretLocations.After);
 			_mathEditorView.DrawingCacheEnabled = true;
 
 			// Display-only layouts get no caret or selection layers, so those fields stay null and
@@ -134,9 +134,9 @@ namespace DaldeNex.MathPad.Droid
 
 					// Compares the pixel touch value with the tree's position and width as stored.
 					if (pixelX >= topLeftAbs.X + mathTree.Size.Width)
-						arguments.SetSelection(mathTree, CaretLocations.AfterElement);
+						arguments.SetSelection(mathTree, CaretLocations.After);
 					else
-						arguments.SetSelection(mathTree, CaretLocations.BeforeElement);
+						arguments.SetSelection(mathTree, CaretLocations.Before);
 				}
 			}
 

@@ -249,67 +249,67 @@ namespace DaldeNex.MathPad.Droid
             if (!processed) return false;
             if (this.Selection.IsValid)
             {
+                string text = null;
                 MathEditorCommands? command = null;
                 if (e.Modifiers == MetaKeyStates.None)
                 {
                     if (keyCode == Keycode.Del)
                     {
-                        command = MathEditorCommands.DeletePrevious;
+                        command = MathEditorCommands.Backspace;
                     }
                     else if (keyCode == Keycode.ForwardDel)
                     {
-                        command = MathEditorCommands.DeleteNext;
+                        command = MathEditorCommands.Delete;
                     }
                     else if (keyCode == Keycode.Semicolon)
                     {
-                        command = MathEditorCommands.Separator;
+                        command = MathEditorCommands.InsertColon;
                     }
-                    else if (keyCode == (Keycode)Droid.CustomKeyCodes.Fraction)
+                    else if (keyCode == (Keycode)Droid.CustomKeyCodes.MixedFraction)
                     {
-                        command = MathEditorCommands.Fraction;
+                        command = MathEditorCommands.InsertEmptyFraction;
                     }
-                    else if (keyCode == (Keycode)Droid.CustomKeyCodes.Exponent)
+                    else if (keyCode == (Keycode)Droid.CustomKeyCodes.Power)
                     {
-                        command = MathEditorCommands.Exponent;
+                        command = MathEditorCommands.InsertPower;
                     }
-                    else if (keyCode == (Keycode)Droid.CustomKeyCodes.Subscript)
+                    else if (keyCode == (Keycode)Droid.CustomKeyCodes.Sub)
                     {
-                        command = MathEditorCommands.Subscript;
+                        command = MathEditorCommands.InsertSub;
                     }
-                    else if (keyCode == (Keycode)Droid.CustomKeyCodes.Sqrt)
+                    else if (keyCode == (Keycode)Droid.CustomKeyCodes.SquareMathRoot)
                     {
-                        command = MathEditorCommands.Sqrt;
+                        command = MathEditorCommands.TakeSquareMathRoot;
                     }
                     else if (keyCode == (Keycode)Droid.CustomKeyCodes.Pi)
                     {
-                        command = MathEditorCommands.Pi;
+                        text = "π";
                     }
                     else if (keyCode == (Keycode)Droid.CustomKeyCodes.InfinitySign)
                     {
-                        command = MathEditorCommands.InfinitySign;
+                        text = "∞";
                     }
                     else if (keyCode == (Keycode)Droid.CustomKeyCodes.Factorial)
                     {
-                        command = MathEditorCommands.Factorial;
+                        text = "!";
                     }
-                    else if (keyCode == (Keycode)Droid.CustomKeyCodes.Lesser)
+                    else if (keyCode == (Keycode)Droid.CustomKeyCodes.Less)
                     {
-                        command = MathEditorCommands.Lesser;
+                        command = MathEditorCommands.InsertInequalityLessThan;
                     }
-                    else if (keyCode == (Keycode)Droid.CustomKeyCodes.LesserOrEqual)
+                    else if (keyCode == (Keycode)Droid.CustomKeyCodes.LessOrEqual)
                     {
-                        command = MathEditorCommands.LesserOrEqual;
+                        command = MathEditorCommands.InsertInequalityLessThanOrEqualTo;
                     }
                     else if (keyCode == (Keycode)Droid.CustomKeyCodes.Greater)
                     {
-                        command = MathEditorCommands.Greater;
+                        command = MathEditorCommands.InsertInequalityGreaterThan;
                     }
                     else if (keyCode == (Keycode)Droid.CustomKeyCodes.GreaterOrEqual)
                     {
-                        command = MathEditorCommands.GreaterOrEqual;
+                        command = MathEditorCommands.InsertInequalityGreaterThanOrEqualTo;
                     }
                 }
-                string text = null;
                 if (e.UnicodeChar != 0)
                 {
                     text = ((char)e.UnicodeChar).ToString();
@@ -328,47 +328,47 @@ namespace DaldeNex.MathPad.Droid
                     {
                         if (text.Equals("*"))
                         {
-                            command = MathEditorCommands.Multiplication;
+                            command = MathEditorCommands.InsertMulti;
                         }
                         else if (text.Equals("+"))
                         {
-                            command = MathEditorCommands.Plus;
+                            command = MathEditorCommands.InsertPlus;
                         }
                         else if (text.Equals("^"))
                         {
-                            command = MathEditorCommands.Exponent;
+                            command = MathEditorCommands.InsertPower;
                         }
                         else if (text.Equals("/"))
                         {
-                            command = MathEditorCommands.Division;
+                            command = MathEditorCommands.InsertDivision;
                         }
                         else if (text.Equals(":"))
                         {
-                            command = MathEditorCommands.Separator;
+                            command = MathEditorCommands.InsertColon;
                         }
                         else if (text.Equals("="))
                         {
-                            command = MathEditorCommands.Equal;
+                            command = MathEditorCommands.InsertEquality;
                         }
                         else if (text.Equals("-"))
                         {
-                            command = MathEditorCommands.Minus;
+                            command = MathEditorCommands.InsertMinus;
                         }
                         else if (text.Equals(">"))
                         {
-                            command = MathEditorCommands.Greater;
+                            command = MathEditorCommands.InsertInequalityGreaterThan;
                         }
                         else if (text.Equals("<"))
                         {
-                            command = MathEditorCommands.Lesser;
+                            command = MathEditorCommands.InsertInequalityLessThan;
                         }
                         else if (text.Equals("("))
                         {
-                            command = MathEditorCommands.LeftParenthesis;
+                            command = MathEditorCommands.OpenParenthesis;
                         }
                         else if (text.Equals(")"))
                         {
-                            command = MathEditorCommands.RightParenthesis;
+                            command = MathEditorCommands.CloseParenthesis;
                         }
                     }
                 }

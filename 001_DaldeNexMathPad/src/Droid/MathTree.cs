@@ -46,21 +46,21 @@ namespace DaldeNex.MathPad.Droid
         public static OperationTypes GetOperationType(SolverResultDto solverResult)
         {
             //NOTE: Return the word "Equals" by default
-            var result = OperationTypes.Equal;
-            // MultipleSteps results use ">>" between steps; all others use "=".
-            if (solverResult.SolutionFormat == SolutionFormats.MultipleSteps)
+            var result = OperationTypes.Equality;
+            // Equivalence results use "⇔" between steps; all others use "=".
+            if (solverResult.SolutionFormat == SolutionFormats.Equivalence)
             {
-                result = OperationTypes.GreaterGreater;
+                result = OperationTypes.Equivalence;
             }
             return result;
         }
 
         public static OperationTypes GetOperationType(SequenceFormats? sequenceFormat)
         {
-            var result = OperationTypes.Equal;
-            if (sequenceFormat == SequenceFormats.MultipleSteps)
+            var result = OperationTypes.Equality;
+            if (sequenceFormat == SequenceFormats.Equivalence)
             {
-                result = OperationTypes.GreaterGreater;
+                result = OperationTypes.Equivalence;
             }
             return result;
         }

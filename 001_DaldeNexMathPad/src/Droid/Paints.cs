@@ -117,7 +117,7 @@ namespace DaldeNex.MathPad.Droid
 					result.Color = Color.Black;
 
 				result.SetStyle(Paint.Style.Stroke);
-				if (pen.DashStyle == DashStyles.Dash)
+				if (pen.DashStyle == DashStyles.Dot)
 					result.SetPathEffect(new DashPathEffect(new[] {2f, 2f}, 0f));
 
 				PaintCache[tuple] = result;

@@ -15,7 +15,9 @@ using Com.Github.Tormelix.Showcaseview.Targets;
 using DaldeNex.MathPad.Droid;
 using DaldeNex.WebApi.Client;
 using DaldeNex.ServiceContract;
+using Mathematics.MathEditor.Core;
 using Button = Android.Widget.Button;
+using Point = Android.Graphics.Point;
 
 namespace DaldeNex.MathPad.Droid.UiBuilders
 {

@@ -60,16 +60,16 @@ namespace DaldeNex.MathPad.Droid.UiBuilders
             this._chatbot = chatbot;
             this._mathTreeValidator = mathTreeValidator;
             _eduApi = Global.Api;
-            _inputMathEditor = _context.FindViewById<MathEditorLayout>(Resource.Id.new_problem_input_layout);
+            _inputMathEditor = _context.FindViewById<MathEditorLayout>(Resource.Id.main_input_math_editor);
             _problemMathEditor = _context.FindViewById<MathEditorLayout>(Resource.Id.problem_to_solve_layout);
-            _mainTopProblemLayout = _context.FindViewById<ViewGroup>(Resource.Id.problem_layout);
+            _mainTopProblemLayout = _context.FindViewById<ViewGroup>(Resource.Id.main_top_problem_layout);
             _difficultyLevelTextView = _context.FindViewById<TextView>(Resource.Id.difficulty_level_text);
             _starsLayout = _context.FindViewById<ViewGroup>(Resource.Id.stars_layout);
             _ratingTextView = _context.FindViewById<TextView>(Resource.Id.ratingText);
-            _adView = _context.FindViewById<AdView>(Resource.Id.adView);
-            _changeTopicButton = _context.FindViewById<ImageButton>(Resource.Id.changeTopic);
+            _adView = _context.FindViewById<AdView>(Resource.Id.main_ad_view);
+            _changeTopicButton = _context.FindViewById<ImageButton>(Resource.Id.main_change_topic_button);
             _changeTopicButton.Click += _changeTopicButton_Click;          
-            _shareButton = _context.FindViewById<ImageButton>(Resource.Id.shareButton);
+            _shareButton = _context.FindViewById<ImageButton>(Resource.Id.main_share_button);
         }
 
         private void _changeTopicButton_Click(object sender, EventArgs e)
@@ -150,7 +150,7 @@ namespace DaldeNex.MathPad.Droid.UiBuilders
                     // If the topic list is empty, First throws, and Activate reports the error.
                     c = new DaldeNex.ServiceContract.MathProblemTypeConfigDto{
                             Type = this._availableMathProblemTypes.First().Type,
-                            Level = Mathematics.Knowledges.DifficultyLevelsDto.Medium,
+                            Level = Mathematics.Knowledges.DifficultyLevelsDto.Basic,
                         };
                 }
 
@@ -191,15 +191,15 @@ namespace DaldeNex.MathPad.Droid.UiBuilders
         
         String GetDifficultyLevelText(Mathematics.Knowledges.DifficultyLevelsDto level)
         {
-            if ( level == Mathematics.Knowledges.DifficultyLevelsDto.Easiest ) 
+            if ( level == Mathematics.Knowledges.DifficultyLevelsDto.Easy ) 
             {
                 return _context.GetString(Resource.String.easiest) + " " + _context.GetString(Resource.String.level).ToLower();
             }
-            if (level == Mathematics.Knowledges.DifficultyLevelsDto.Medium)
+            if (level == Mathematics.Knowledges.DifficultyLevelsDto.Basic)
             {
                 return _context.GetString(Resource.String.medium) + " " + _context.GetString(Resource.String.level).ToLower();
             }
-            if (level == Mathematics.Knowledges.DifficultyLevelsDto.Hardest)
+            if (level == Mathematics.Knowledges.DifficultyLevelsDto.Hard)
             {
                 return _context.GetString(Resource.String.hardest) + " " + _context.GetString(Resource.String.level).ToLower();
             }
@@ -325,12 +325,12 @@ namespace DaldeNex.MathPad.Droid.UiBuilders
         /// </summary>
         Mathematics.MathEditor.Core.OperationTypes GetOperationType(out DaldeNex.ServiceContract.MathProblemTypeDto currentMathProblemType)
         {
-            Mathematics.MathEditor.Core.OperationTypes operationType = Mathematics.MathEditor.Core.OperationTypes.Equal;
+            Mathematics.MathEditor.Core.OperationTypes operationType = Mathematics.MathEditor.Core.OperationTypes.Equality;
 
             currentMathProblemType = _availableMathProblemTypes.First(e => string.Equals(e.Type, _currentMathProblemTypeConfig.Type));
-            if (currentMathProblemType.SolutionFormat == DaldeNex.ServiceContract.SolutionFormats.EquationSystem)
+            if (currentMathProblemType.SolutionFormat == DaldeNex.ServiceContract.SolutionFormats.Equivalence)
             {
-                operationType = Mathematics.MathEditor.Core.OperationTypes.Implication;
+                operationType = Mathematics.MathEditor.Core.OperationTypes.Impication;
             }
 
             return operationType;
@@ -583,7 +583,7 @@ namespace DaldeNex.MathPad.Droid.UiBuilders
                     {
                         // A topic picked from the list always starts at Medium level. Picking the
                         // current topic reloads nothing.
-                        this.SetCurrentMathProblemTypeConfig(new DaldeNex.ServiceContract.MathProblemTypeConfigDto { Type = item.ProblemType.Type, Level = Mathematics.Knowledges.DifficultyLevelsDto.Medium}, false);
+                        this.SetCurrentMathProblemTypeConfig(new DaldeNex.ServiceContract.MathProblemTypeConfigDto { Type = item.ProblemType.Type, Level = Mathematics.Knowledges.DifficultyLevelsDto.Basic}, false);
                     }
                 };
 
