@@ -385,7 +385,7 @@ namespace DaldeNex.MathPad.Droid
                 }
                 // The backspace and carriage-return characters reported by some keys are not
                 // inserted as text.
-                if (!string.IsNullOrEmpty(text) && !text.StartsWith("\b") && !text.StartsWith("\r"))
+                if (!string.IsNullOrEmpty(text) && !text.StartsWith("\b", StringComparison.Ordinal) && !text.StartsWith("\r", StringComparison.Ordinal))
                 {
                     return this.HandleOperation(el =>
                     {

@@ -12,7 +12,7 @@ using Android.Webkit;
 
 namespace Android.Runtime
 {
-	public static class AndroidHost
+	public static partial class AndroidHost
 	{
 		// ---- UI thread: Handler.Post/PostDelayed, View.Post and Activity.RunOnUiThread queue here; a host pumps them.
 		public class QueuedCallback
@@ -41,6 +41,7 @@ namespace Android.Runtime
 			{
 				_uiQueue.Add(new QueuedCallback { Action = action, DueMillis = _clockMillis + delayMillis, Owner = owner });
 			}
+			Wake.Set();
 		}
 
 		public static void RemoveCallbacks(object owner)

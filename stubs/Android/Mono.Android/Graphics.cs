@@ -569,8 +569,8 @@ namespace Android.Graphics
 			return File.Exists(pathName) ? Decode(File.ReadAllBytes(pathName), opts) : null;
 		}
 
-		/// <summary>Placeholder until drawable resources are read: a blank 48x48 bitmap.</summary>
-		public static Bitmap DecodeResource(Resources res, int id) => new Bitmap(null, 48, 48);
+		/// <summary>The drawable's PNG from the app's resources (a blank 48x48 bitmap when none are loaded).</summary>
+		public static Bitmap DecodeResource(Resources res, int id) => Android.Runtime.AppResources.DecodeDrawable(id) ?? new Bitmap(null, 48, 48);
 
 		static Bitmap Decode(byte[] bytes, Options opts)
 		{

@@ -458,8 +458,21 @@ namespace Android.Views
 
 		public bool RequestFocus()
 		{
-			if (!Focusable || Visibility != ViewStates.Visible)
+			if (Visibility != ViewStates.Visible)
 			{
+				return false;
+			}
+			if (!Focusable)
+			{
+				// As Android's ViewGroup (FOCUS_BEFORE_DESCENDANTS): a group that takes no focus hands it to a descendant.
+				var group = this as ViewGroup;
+				for (int i = 0; group != null && i < group.ChildCount; i++)
+				{
+					if (group.GetChildAt(i).RequestFocus())
+					{
+						return true;
+					}
+				}
 				return false;
 			}
 			var previous = _focused;

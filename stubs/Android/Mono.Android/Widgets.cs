@@ -66,6 +66,7 @@ namespace Android.Widget
 		}
 
 		public IMovementMethod MovementMethod { get; set; }
+		public virtual string Hint { get; set; }
 		public virtual float TextSize { get; set; } = 14f;
 		public virtual Color CurrentTextColor { get; private set; } = Color.Black;
 		public virtual Typeface Typeface { get; private set; }
@@ -218,6 +219,17 @@ namespace Android.Widget
 		{
 			ScrollX = x;
 			ScrollY = y;
+		}
+	}
+
+	public class ScrollView : FrameLayout
+	{
+		public ScrollView(Context context) : base(context)
+		{
+		}
+
+		public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
+		{
 		}
 	}
 
