@@ -54,6 +54,10 @@ namespace DaldeNex.MathPad.Droid
             Button registerButton = FindViewById<Button>(Resource.Id.btnGoRegistration);
             registerButton.Click += RegisterButton_Click;
 
+            // Adding external provider buttons click functionality
+            FindViewById<Button>(Resource.Id.btnLoginVk).Click += LoginVkButton_Click;
+            FindViewById<Button>(Resource.Id.btnLoginFacebook).Click += LoginFacebookButton_Click;
+
             // The "CONTEXT" extra is passed on to the next activity only when it is non-empty.
             _context = Intent.GetStringExtra("CONTEXT");
         }
