@@ -118,6 +118,7 @@ namespace DaldeNex.MathPad.Droid
                     {
                         intent.PutExtra("CONTEXT", _context);
                     }
+                    intent.PutExtra("PROVIDER", _prodiver);
 
                     // ClearTask with NewTask drops this screen and any earlier sign-in screens
                     // from the back stack, so Back cannot return to the linking form.
