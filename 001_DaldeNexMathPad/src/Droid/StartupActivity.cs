@@ -109,8 +109,8 @@ namespace DaldeNex.MathPad.Droid
                     if (await CheckIfUpdateRequired())
                     {
                         // When an update is required the dialog is already shown; its button
-                        // leaves the app.
-                        _loggedIn = false;
+                        // leaves the app, so the splash stays under it and moves on nowhere.
+                        return false;
                     }
                     else
                     {
