@@ -90,7 +90,8 @@ namespace EduServer
 
         static void MapAccounts(WebApplication app, Store store)
         {
-            app.MapGet("/api/version", () => Json("5.0"));
+            // "5.0" unless the setting ApiVersion says otherwise (a test sets it for the update-required dialog).
+            app.MapGet("/api/version", () => Json(app.Configuration["ApiVersion"] ?? "5.0"));
 
             app.MapPost("/token", async (HttpContext context) =>
             {
