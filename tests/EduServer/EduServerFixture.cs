@@ -25,6 +25,14 @@ namespace MathPad.Tests.EduServer
 
         public string TokenUrl => BaseUrl + "token";
 
+        /// <summary>
+        /// The version that /api/version answers; null gives back "5.0".
+        /// </summary>
+        public void SetApiVersion(string version)
+        {
+            _app.Configuration["ApiVersion"] = version;
+        }
+
         public EduApi NewApi()
         {
             return new EduApi(BaseUrl + "api/");
