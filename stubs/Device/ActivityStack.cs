@@ -153,12 +153,14 @@ namespace Device
 		void OpenElsewhere(AndroidHost.StartedActivity started)
 		{
 			var intent = started.Intent;
+			var chooser = "";
 			if (intent.Action == Intent.ActionChooser && intent.Extras.TryGetValue(Intent.ExtraIntent, out var target) && target is Intent inner)
 			{
+				chooser = "chooser \"" + intent.Extras[Intent.ExtraTitle] + "\": ";
 				intent = inner;
 			}
 			var action = intent.Action ?? "";
-			var text = action.Substring(action.LastIndexOf('.') + 1);
+			var text = chooser + action.Substring(action.LastIndexOf('.') + 1);
 			if (intent.Data != null)
 			{
 				text += " " + intent.Data;

@@ -29,8 +29,17 @@ namespace Device
 			_stack = stack;
 		}
 
-		/// <summary>The top activity's open dialog (a dialog lives in its activity's window).</summary>
-		public static Dialog OpenDialog(Activity top) => AndroidHost.ShownDialogs.LastOrDefault(d => d.IsShowing && (d.Context == top || !(d.Context is Activity)));
+		/// <summary>The top activity's open dialog (a dialog lives in its activity's window, also when made with a wrapper of it).</summary>
+		public static Dialog OpenDialog(Activity top) => AndroidHost.ShownDialogs.LastOrDefault(d => d.IsShowing && (Owner(d.Context) == top || !(Owner(d.Context) is Activity)));
+
+		static Android.Content.Context Owner(Android.Content.Context context)
+		{
+			while (!(context is Activity) && context is Android.Content.ContextWrapper wrapper && wrapper.BaseContext != null)
+			{
+				context = wrapper.BaseContext;
+			}
+			return context;
+		}
 
 		/// <summary>The view and every view under it, in tree order.</summary>
 		public static IEnumerable<View> Descendants(View root)

@@ -147,7 +147,7 @@ namespace Device
 						ScreenPrinter.Descendants(activity?.DecorView).OfType<ShowcaseView>().FirstOrDefault(s => s.IsShowing)?.PerformButtonClick();
 						return null;
 					}
-					var view = FindView(argument);
+					var view = int.TryParse(rest, out var row) ? FindViewInRow(argument, row) : FindView(argument);
 					if (view == null)
 					{
 						return "no view " + argument;
@@ -315,6 +315,22 @@ namespace Device
 			var decor = _stack.Top?.DecorView;
 			return decor?.FindViewById(id)
 				?? ScreenPrinter.Descendants(decor).OfType<NavigationView>().SelectMany(n => n.HeaderViews).Select(h => h.FindViewById(id)).FirstOrDefault(v => v != null);
+		}
+
+		/// <summary>A view by its id name inside row N of a list on the screen (`tap ID N`).</summary>
+		View FindViewInRow(string name, int row)
+		{
+			var id = Id(name);
+			foreach (var list in ScreenPrinter.Descendants(_stack.Top?.DecorView).OfType<ListView>())
+			{
+				list.EnsureRows();
+				var view = row < list.ChildCount ? list.GetChildAt(row)?.FindViewById(id) : null;
+				if (view != null)
+				{
+					return view;
+				}
+			}
+			return null;
 		}
 
 		/// <summary>The phone's browser for WebView.LoadUrl: fetches loopback addresses only, following redirects itself.</summary>

@@ -9,6 +9,7 @@ using DaldeNex.ServiceContract;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 
@@ -32,8 +33,10 @@ namespace EduServer
             {
                 builder.WebHost.UseUrls("http://127.0.0.1:5080");
             }
-            WebApplication app = builder.Build();
+            // The store is a service too, so that tests can read what the app sent.
             var store = new Store();
+            builder.Services.AddSingleton(store);
+            WebApplication app = builder.Build();
             MapAccounts(app, store);
             MapMathProblems(app, store);
             MapChats(app, store);

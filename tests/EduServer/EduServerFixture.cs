@@ -25,6 +25,11 @@ namespace MathPad.Tests.EduServer
 
         public string TokenUrl => BaseUrl + "token";
 
+        /// <summary>
+        /// The server's data, to see what the app sent.
+        /// </summary>
+        internal global::EduServer.Store Store => (global::EduServer.Store)_app.Services.GetService(typeof(global::EduServer.Store));
+
         public EduApi NewApi()
         {
             return new EduApi(BaseUrl + "api/");

@@ -60,6 +60,8 @@ namespace DaldeNex.MathPad.Droid
             Global.Api.SetAcceptLanguage(Resources.GetString(Resource.String.TwoLetterISOLanguageName));
             _credentialStore = new CredentialStore(ApplicationInfo.PackageName);
             Analytics.OnAppOpen(this);
+            // Every start counts towards the rating request, signed in or not.
+            RatingRequestor.OnAppStart(this);
             var animated = FindViewById<AnimatedPathView>(Resource.Id.image);
             var pathAnimation = ObjectAnimator.OfFloat(animated, "percentage", 0.0f, 1.0f);
             pathAnimation.AnimationEnd += Anim_AnimationEnd;
@@ -196,8 +198,6 @@ namespace DaldeNex.MathPad.Droid
                         {
                             Analytics.OnLogin(this, username);
                             Global.OnLoggedIn();
-						// Reached only after a successful password login.
-						RatingRequestor.OnAppStart(this);
                             return true;
                         }
                         // Failed to login -> credentials are not okay or the server is unavailable

@@ -527,12 +527,16 @@ namespace Android.Net
 
 		public static Uri FromFile(Java.IO.File file) => new StringUri(new System.Uri(file.AbsolutePath).AbsoluteUri);
 
-		/// <summary>The file path of a file: Uri, else the text itself.</summary>
+		/// <summary>The file path of a file: Uri or of a content: Uri from FileProvider (its path is the file's), else the text itself.</summary>
 		public string LocalPath
 		{
 			get
 			{
 				var text = ToString();
+				if (text.StartsWith("content:", StringComparison.Ordinal))
+				{
+					return System.Uri.UnescapeDataString(new System.Uri(text).AbsolutePath);
+				}
 				return text.StartsWith("file:", StringComparison.Ordinal) ? new System.Uri(text).LocalPath : text;
 			}
 		}

@@ -189,6 +189,17 @@ namespace Android.Widget
 
 		public virtual float Rating { get; set; }
 		public virtual int NumStars { get; set; } = 5;
+
+		/// <summary>A touch sets the stars up to the finger, in whole stars, as with stepSize 1.</summary>
+		public override bool OnTouchEvent(MotionEvent e)
+		{
+			if (!Enabled || Width <= 0)
+			{
+				return false;
+			}
+			Rating = System.Math.Min(NumStars, (float)System.Math.Ceiling(e.GetX() * NumStars / Width));
+			return true;
+		}
 	}
 
 	public class FrameLayout : ViewGroup
