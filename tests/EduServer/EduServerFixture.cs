@@ -33,6 +33,11 @@ namespace MathPad.Tests.EduServer
             _app.Configuration["ApiVersion"] = version;
         }
 
+        /// <summary>
+        /// The server's data, to see what the app sent.
+        /// </summary>
+        internal global::EduServer.Store Store => (global::EduServer.Store)_app.Services.GetService(typeof(global::EduServer.Store));
+
         public EduApi NewApi()
         {
             return new EduApi(BaseUrl + "api/");
