@@ -2,6 +2,7 @@
 // plain text: the activity, the visible views in tree order, what custom views drew, the open dialog, the showcase
 // overlay, toasts, snackbars, notifications and intents sent to other apps.
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -166,6 +167,8 @@ namespace Device
 				case NavigationView navigation:
 					var items = Enumerable.Range(0, navigation.Menu.Size()).Select(i => navigation.Menu.GetItem(i)).Where(i => i.IsVisible);
 					return prefix + "menu:" + string.Concat(items.Select(i => " " + (AppResources.GetName(i.ItemId) ?? i.ItemId.ToString()) + " " + Quote(i.TitleFormatted?.ToString())));
+				case Android.Gms.Ads.BaseAdView ad:
+					return ad.IsLoaded ? prefix + "banner" : null;
 				case ViewGroup group:
 					return IsAppView(view) ? prefix + view.GetType().Name : null;
 			}
@@ -181,7 +184,8 @@ namespace Device
 			return name != null && (view.Clickable || IsAppView(view) || image != null) ? prefix + view.GetType().Name + imageText : null;
 		}
 
-		/// <summary>The texts in drawing order, with a horizontal line (a fraction bar) as "—" and an empty box as "□" (a caret alone is no drawing).</summary>
+		/// <summary>The texts in drawing order, with a horizontal line (a fraction bar) as "—", an empty box as "□" (a caret alone is no drawing),
+		/// an arc as a parenthesis and a bitmap as "ⓘ@X,Y" (its top left corner in the view).</summary>
 		static List<string> Drawn(Canvas canvas)
 		{
 			var drawn = new List<string>();
@@ -201,6 +205,16 @@ namespace Device
 				{
 					drawn.Add("□");
 				}
+				else if (parts[0] == "arc")
+				{
+					// Angles run clockwise from 3 o'clock: an arc whose middle lies left of its centre is "(".
+					var middle = (float.Parse(parts[2], CultureInfo.InvariantCulture) + float.Parse(parts[3], CultureInfo.InvariantCulture) / 2) * System.Math.PI / 180;
+					drawn.Add(System.Math.Cos(middle) < 0 ? "(" : ")");
+				}
+				else if (parts[0] == "bitmap")
+				{
+					drawn.Add("ⓘ@" + parts[1]);
+				}
 				lastRect = parts[0] == "rect" ? operation : null;
 			}
 			return drawn;
@@ -208,10 +222,20 @@ namespace Device
 
 		static bool IsAppView(View view) => !view.GetType().Namespace.StartsWith("Android", System.StringComparison.Ordinal);
 
+		/// <summary>The id of the target view, or for a point the keyboard key under it ("key 2").</summary>
 		static string TargetName(ShowcaseView showcase)
 		{
-			var field = showcase.Target?.GetType().GetField("view", BindingFlags.Instance | BindingFlags.NonPublic);
-			return field?.GetValue(showcase.Target) is View target ? Name(target) : null;
+			if (showcase.Target is Com.Github.Tormelix.Showcaseview.Targets.PointTarget point)
+			{
+				var location = new int[2];
+				var keyboard = Descendants(showcase.RootView).OfType<KeyboardView>().FirstOrDefault(k => k.Visibility == ViewStates.Visible);
+				keyboard?.GetLocationInWindow(location);
+				var key = keyboard?.Keyboard.Keys.FirstOrDefault(k => point.Point.X - location[0] >= k.X && point.Point.X - location[0] < k.X + k.Width
+					&& point.Point.Y - location[1] >= k.Y && point.Point.Y - location[1] < k.Y + k.Height);
+				return key != null ? "key " + key.Label : null;
+			}
+			var field = typeof(Com.Github.Tormelix.Showcaseview.Targets.ViewTarget).GetField("view", BindingFlags.Instance | BindingFlags.NonPublic);
+			return showcase.Target is Com.Github.Tormelix.Showcaseview.Targets.ViewTarget && field.GetValue(showcase.Target) is View target ? Name(target) : null;
 		}
 	}
 }

@@ -299,9 +299,17 @@ namespace Device
 			return int.TryParse(name, out var number) ? number : AppResources.GetId("id", name);
 		}
 
-		/// <summary>A view by its id name: in the open dialog first, then the activity (with the drawer's header).</summary>
+		/// <summary>A view by its id name: in the open dialog first, then the activity (with the drawer's header); "ID:N" is
+		/// the activity's N-th shown view with that id (from 0), e.g. a row's view in a list.</summary>
 		View FindView(string name)
 		{
+			var colon = name.IndexOf(':');
+			if (colon > 0)
+			{
+				var nthId = Id(name.Substring(0, colon));
+				return ScreenPrinter.Descendants(_stack.Top?.DecorView)
+					.Where(v => v.Id == nthId && Shown(v)).ElementAtOrDefault(int.Parse(name.Substring(colon + 1)));
+			}
 			var id = Id(name);
 			if (id == 0)
 			{
@@ -315,6 +323,18 @@ namespace Device
 			var decor = _stack.Top?.DecorView;
 			return decor?.FindViewById(id)
 				?? ScreenPrinter.Descendants(decor).OfType<NavigationView>().SelectMany(n => n.HeaderViews).Select(h => h.FindViewById(id)).FirstOrDefault(v => v != null);
+		}
+
+		static bool Shown(View view)
+		{
+			for (; view != null; view = view.Parent as View)
+			{
+				if (view.Visibility != ViewStates.Visible)
+				{
+					return false;
+				}
+			}
+			return true;
 		}
 
 		/// <summary>The phone's browser for WebView.LoadUrl: fetches loopback addresses only, following redirects itself.</summary>

@@ -45,11 +45,11 @@ namespace Android.Gms.Ads
 		public virtual AdListener AdListener { get; set; }
 		public bool IsLoaded { get; private set; }
 
-		/// <summary>The ad loads at once: the listener's OnAdLoaded is called.</summary>
+		/// <summary>The ad loads at once; as on a phone, the listener set by then hears OnAdLoaded from the UI thread's queue.</summary>
 		public virtual void LoadAd(AdRequest adRequest)
 		{
 			IsLoaded = true;
-			AdListener?.OnAdLoaded();
+			Android.Runtime.AndroidHost.Post(() => AdListener?.OnAdLoaded());
 		}
 	}
 

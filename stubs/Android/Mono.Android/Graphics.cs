@@ -686,7 +686,7 @@ namespace Android.Graphics
 
 		public virtual void DrawArc(RectF oval, float startAngle, float sweepAngle, bool useCenter, Paint paint)
 		{
-			Operations.Add("arc " + F(oval.Left) + "," + F(oval.Top) + "-" + F(oval.Right) + "," + F(oval.Bottom));
+			Operations.Add("arc " + F(oval.Left) + "," + F(oval.Top) + "-" + F(oval.Right) + "," + F(oval.Bottom) + " " + F(startAngle) + " " + F(sweepAngle));
 		}
 
 		public virtual void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint)

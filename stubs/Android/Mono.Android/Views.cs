@@ -176,8 +176,8 @@ namespace Android.Views
 
 	public sealed class MotionEvent : Java.Lang.Object
 	{
-		readonly float _x;
-		readonly float _y;
+		float _x;
+		float _y;
 
 		MotionEvent(MotionEventActions action, float x, float y)
 		{
@@ -194,6 +194,12 @@ namespace Android.Views
 		public MotionEventActions Action { get; }
 		public float GetX() => _x;
 		public float GetY() => _y;
+
+		public void OffsetLocation(float deltaX, float deltaY)
+		{
+			_x += deltaX;
+			_y += deltaY;
+		}
 	}
 
 	public interface IViewParent : IJavaObject
@@ -730,6 +736,51 @@ namespace Android.Views
 		}
 
 		protected virtual LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
+
+		View _touchTarget;
+
+		/// <summary>
+		/// As Android's ViewGroup: a press goes to the topmost visible child under it, in the child's coordinates, and the
+		/// child that takes it gets the rest of the gesture; when no child takes it, the group's own OnTouchEvent runs.
+		/// </summary>
+		public override bool DispatchTouchEvent(MotionEvent e)
+		{
+			if (e.Action == MotionEventActions.Down)
+			{
+				_touchTarget = null;
+				for (int i = _children.Count - 1; i >= 0 && _touchTarget == null; i--)
+				{
+					var child = _children[i];
+					if (child.Visibility == ViewStates.Visible && e.GetX() >= child.Left && e.GetX() < child.Right
+						&& e.GetY() >= child.Top && e.GetY() < child.Bottom && DispatchToChild(child, e))
+					{
+						_touchTarget = child;
+					}
+				}
+				if (_touchTarget != null)
+				{
+					return true;
+				}
+			}
+			else if (_touchTarget != null)
+			{
+				var target = _touchTarget;
+				if (e.Action == MotionEventActions.Up || e.Action == MotionEventActions.Cancel)
+				{
+					_touchTarget = null;
+				}
+				return DispatchToChild(target, e);
+			}
+			return OnTouchEvent(e);
+		}
+
+		static bool DispatchToChild(View child, MotionEvent e)
+		{
+			e.OffsetLocation(-child.Left, -child.Top);
+			var handled = child.DispatchTouchEvent(e);
+			e.OffsetLocation(child.Left, child.Top);
+			return handled;
+		}
 
 		internal override View FindViewTraversal(int id)
 		{
