@@ -212,7 +212,10 @@ namespace DaldeNex.MathPad.Droid
                 {
                     this._lastDroidDrawingContext = new DroidDrawingContext(canvas, this.Context, MainActivity.Paints);
                 }
+                // The listener hears the start and the end of each pass, so the icon hit boxes it keeps are the latest drawn.
+                this.MathTreeBuilderListener?.DrawStart();
                 mathTree.Draw(new CallContext(this.MathTreeBuilderListener), ZeroPoint, this._lastDroidDrawingContext);
+                this.MathTreeBuilderListener?.DrawEnd();
             }
         }
 
