@@ -25,6 +25,28 @@ namespace MathPad.Tests.Device
             return Phone.Start(dataDirectory);
         }
 
+        /// <summary>
+        /// A phone on a fresh data folder, past the welcome popup and the solver tour (whose last step solves 2 × 3).
+        /// </summary>
+        public Phone StartPastTour()
+        {
+            var phone = Start(NewDataDirectory());
+            Send(phone, "screen", "dialog positive", "tap showcase", "key 9", "key 155", "key 10", "key 66");
+            return phone;
+        }
+
+        /// <summary>
+        /// Runs the commands one after another; returns the screen after the last.
+        /// </summary>
+        public static string Send(Phone phone, params string[] commands)
+        {
+            foreach (var command in commands)
+            {
+                phone.Send(command);
+            }
+            return phone.Screen;
+        }
+
         private readonly System.Collections.Generic.List<string> _dataDirectories = new System.Collections.Generic.List<string>();
 
         public string NewDataDirectory()
