@@ -147,7 +147,7 @@ namespace Device
 						ScreenPrinter.Descendants(activity?.DecorView).OfType<ShowcaseView>().FirstOrDefault(s => s.IsShowing)?.PerformButtonClick();
 						return null;
 					}
-					var view = int.TryParse(rest, out var row) ? FindViewInRow(argument, row) : FindView(argument);
+					var view = FindView(argument);
 					if (view == null)
 					{
 						return "no view " + argument;
@@ -299,9 +299,17 @@ namespace Device
 			return int.TryParse(name, out var number) ? number : AppResources.GetId("id", name);
 		}
 
-		/// <summary>A view by its id name: in the open dialog first, then the activity (with the drawer's header).</summary>
+		/// <summary>A view by its id name: in the open dialog first, then the activity (with the drawer's header); "ID:N" is
+		/// the activity's N-th shown view with that id (from 0), e.g. a row's view in a list.</summary>
 		View FindView(string name)
 		{
+			var colon = name.IndexOf(':');
+			if (colon > 0)
+			{
+				var nthId = Id(name.Substring(0, colon));
+				return ScreenPrinter.Descendants(_stack.Top?.DecorView)
+					.Where(v => v.Id == nthId && Shown(v)).ElementAtOrDefault(int.Parse(name.Substring(colon + 1)));
+			}
 			var id = Id(name);
 			if (id == 0)
 			{
@@ -317,20 +325,16 @@ namespace Device
 				?? ScreenPrinter.Descendants(decor).OfType<NavigationView>().SelectMany(n => n.HeaderViews).Select(h => h.FindViewById(id)).FirstOrDefault(v => v != null);
 		}
 
-		/// <summary>A view by its id name inside row N of a list on the screen (`tap ID N`).</summary>
-		View FindViewInRow(string name, int row)
+		static bool Shown(View view)
 		{
-			var id = Id(name);
-			foreach (var list in ScreenPrinter.Descendants(_stack.Top?.DecorView).OfType<ListView>())
+			for (; view != null; view = view.Parent as View)
 			{
-				list.EnsureRows();
-				var view = row < list.ChildCount ? list.GetChildAt(row)?.FindViewById(id) : null;
-				if (view != null)
+				if (view.Visibility != ViewStates.Visible)
 				{
-					return view;
+					return false;
 				}
 			}
-			return null;
+			return true;
 		}
 
 		/// <summary>The phone's browser for WebView.LoadUrl: fetches loopback addresses only, following redirects itself.</summary>

@@ -45,7 +45,7 @@ namespace MathPad.Tests.Device
             {
                 PastTour(phone);
                 Assert.Contains("\"Sorry, I cannot solve this problem yet. Tap here to tell us about it.\"", Keys(phone, "52", "155", "52", "161", "9", "66"));
-                Assert.StartsWith("activity: FeedbackActivity", phone.Send("tap messageText 5"));
+                Assert.StartsWith("activity: FeedbackActivity", phone.Send("tap messageText:4"));
                 Assert.Contains("dialog: \"Rate the app or write a message before sending.\"", phone.Send("tap button1"));
                 phone.Send("dialog neutral");
                 phone.Send("type editText1 " + message);
