@@ -178,6 +178,11 @@ namespace Device
 			}
 			var image = (view as ImageView)?.ImageBitmap;
 			var imageText = image != null ? " image " + image.Width + "x" + image.Height : "";
+			if (name == null && (view as ImageView)?.ImageResource > 0)
+			{
+				// An image the app adds in code (a rating star), by its drawable's name.
+				return view.GetType().Name + " " + AppResources.GetName(((ImageView)view).ImageResource);
+			}
 			return name != null && (view.Clickable || IsAppView(view) || image != null) ? prefix + view.GetType().Name + imageText : null;
 		}
 

@@ -49,6 +49,9 @@ namespace EduServer
             return MathMl.Mn(value.ToString());
         }
 
+        /// <summary>
+        /// Products use the app keyboard's sign (·), so that a problem typed again reads as the same MathML.
+        /// </summary>
         public static string MakeProblem(string type, DifficultyLevelsDto level)
         {
             if (type == Arithmetic)
@@ -60,10 +63,10 @@ namespace EduServer
                 }
                 if (level < DifficultyLevelsDto.Hard)
                 {
-                    return MathMl.Math(N(Next(1, 20)), MathMl.Mo(Next(0, 1) == 0 ? "+" : "−"), N(Next(2, 9)), MathMl.Mo("×"), N(Next(2, 9)));
+                    return MathMl.Math(N(Next(1, 20)), MathMl.Mo(Next(0, 1) == 0 ? "+" : "−"), N(Next(2, 9)), MathMl.Mo("·"), N(Next(2, 9)));
                 }
                 int e = Next(2, 5);
-                return MathMl.Math(MathMl.Mo("("), N(Next(1, 9)), MathMl.Mo("+"), N(Next(1, 9)), MathMl.Mo(")"), MathMl.Mo("×"), N(Next(2, 6)),
+                return MathMl.Math(MathMl.Mo("("), N(Next(1, 9)), MathMl.Mo("+"), N(Next(1, 9)), MathMl.Mo(")"), MathMl.Mo("·"), N(Next(2, 6)),
                     MathMl.Mo("−"), N(e * Next(2, 9)), MathMl.Mo(":"), N(e));
             }
             int x = Next(-5, 10);
