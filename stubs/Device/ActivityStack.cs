@@ -27,6 +27,9 @@ namespace Device
 		/// <summary>Intents for other apps since the last screen ("VIEW market://...").</summary>
 		public readonly List<string> Opened = new List<string>();
 
+		/// <summary>Every activity started, finished or not (their timers end with the app's process).</summary>
+		public readonly List<Activity> Created = new List<Activity>();
+
 		/// <summary>A gallery or camera intent waiting for `pick FILE`.</summary>
 		public AndroidHost.StartedActivity PendingPick;
 
@@ -69,6 +72,7 @@ namespace Device
 			}
 			var attribute = type.GetCustomAttribute<ActivityAttribute>();
 			var activity = (Activity)Activator.CreateInstance(type);
+			Created.Add(activity);
 			activity.Intent = intent;
 			var record = new Record
 			{

@@ -14,10 +14,12 @@ using Android.Content;
 using Android.InputMethodServices;
 using Android.Runtime;
 using Android.Support.Design.Widget;
+using Android.Support.V4.Widget;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
 using Com.Github.Tormelix.Showcaseview;
+using Firebase.Iid;
 using Firebase.Messaging;
 
 namespace Device
@@ -91,6 +93,14 @@ namespace Device
 		{
 			OnUiThread(() =>
 			{
+				// Switching off ends the app's process: the timers of its activities stop.
+				foreach (var activity in _stack.Created)
+				{
+					foreach (var field in activity.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(System.Timers.Timer)))
+					{
+						((System.Timers.Timer)field.GetValue(activity))?.Stop();
+					}
+				}
 				AndroidHost.UninstallUiThread();
 				return "";
 			});
@@ -145,6 +155,20 @@ namespace Device
 					if (argument == "showcase")
 					{
 						ScreenPrinter.Descendants(activity?.DecorView).OfType<ShowcaseView>().FirstOrDefault(s => s.IsShowing)?.PerformButtonClick();
+						return null;
+					}
+					if (argument == "notification")
+					{
+						var notification = AndroidHost.Notifications.LastOrDefault();
+						if (notification == null)
+						{
+							return "no notification";
+						}
+						if (notification.AutoCancel)
+						{
+							AndroidHost.Notifications.Remove(notification);
+						}
+						_stack.Start(new AndroidHost.StartedActivity { From = notification.ContentIntent.Context, Intent = notification.ContentIntent.Intent });
 						return null;
 					}
 					var view = FindView(argument);
@@ -202,7 +226,11 @@ namespace Device
 					if (view is ListView list)
 					{
 						list.EnsureRows();
-						list.PerformItemClick(list.GetChildAt(position), position, list.Adapter.GetItemId(position));
+						// A row with its own click handler takes the tap, as on a phone; other rows make an item click.
+						if (!list.GetChildAt(position).PerformClick())
+						{
+							list.PerformItemClick(list.GetChildAt(position), position, list.Adapter.GetItemId(position));
+						}
 						return null;
 					}
 					if (view is AdapterView adapterView)
@@ -251,6 +279,15 @@ namespace Device
 					activity?.OnBackPressed();
 					return null;
 				}
+				case "swipe":
+				{
+					if (!(FindView(argument) is SwipeRefreshLayout refreshLayout))
+					{
+						return "no refresh layout " + argument;
+					}
+					refreshLayout.PerformRefresh();
+					return null;
+				}
 				case "pick":
 					return Pick(words.Length > 2 ? argument + " " + rest : argument);
 				case "push":
@@ -258,6 +295,14 @@ namespace Device
 					var serviceType = _app.GetTypes().First(t => typeof(FirebaseMessagingService).IsAssignableFrom(t));
 					var service = (FirebaseMessagingService)Activator.CreateInstance(serviceType);
 					service.OnMessageReceived(new RemoteMessage(null, words.Length > 2 ? argument + " " + rest : argument));
+					return null;
+				}
+				case "token":
+				{
+					// The messaging service gives the device a new token and tells the app's instance id service.
+					FirebaseInstanceId.DeviceToken = argument;
+					var serviceType = _app.GetTypes().First(t => typeof(FirebaseInstanceIdService).IsAssignableFrom(t));
+					((FirebaseInstanceIdService)Activator.CreateInstance(serviceType)).OnTokenRefresh();
 					return null;
 				}
 			}

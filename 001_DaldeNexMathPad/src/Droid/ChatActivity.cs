@@ -86,15 +86,11 @@ namespace DaldeNex.MathPad.Droid
                     return;
                 }
 
-                var msg = new MessageDto
-                {
-                    Body = _textEditor.Text,
-                    CreatedBy = Global.CurrentUser.Username
-                };
-
                 Global.Api.AddMessage(_chatId, _textEditor.Text);
 
-                ((_listView.Adapter) as ChatAdapter).Add(msg);
+                // The reloaded chat infos name the sent message as the newest, so the load
+                // fetches it with the server's id and time and appends it once.
+                Chat.LoadDataAsync().ContinueWith(t => LoadUnreadMessagesAsync());
                 _textEditor.Text = null;
             }
             catch (Exception ex)
@@ -148,11 +144,12 @@ namespace DaldeNex.MathPad.Droid
             });
         }
 
-        void ChatTimer_Elapsed(object sender, ElapsedEventArgs e)
+        async void ChatTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             // The timer is stopped so a new tick cannot start while this load is still running.
             _chatTimer.Stop();
-            LoadUnreadMessagesAsync();
+            await LoadUnreadMessagesAsync();
+            _chatTimer.Start();
         }
 
         public async Task LoadUnreadMessagesAsync()

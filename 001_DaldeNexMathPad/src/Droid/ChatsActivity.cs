@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Timers;
 using Android.App;
 using Android.OS;
@@ -50,6 +51,9 @@ namespace DaldeNex.MathPad.Droid
             // The interval is 5000 ms, the same as ChatActivity's polling.
             _chatTimer = new System.Timers.Timer(5000);
             _chatTimer.Elapsed += new ElapsedEventHandler(ChatTimer_Elapsed);
+
+            LoadChatsAsync();
+            _chatTimer.Start();
         }
 
         /// <summary>
@@ -69,10 +73,43 @@ namespace DaldeNex.MathPad.Droid
 
         void ChatTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
+            LoadChatsAsync();
         }
 
         void RefreshLayout_Refresh(object sender, EventArgs e)
         {
+            LoadChatsAsync();
+        }
+
+        /// <summary>
+        /// Reloads Chat's caches; the list, the no-chats text or the error text shows the result.
+        /// </summary>
+        async void LoadChatsAsync()
+        {
+            await Chat.LoadDataAsync().ContinueWith(e =>
+            {
+                lock (_lockObject)
+                {
+                    var failed = e.IsFaulted || e.IsCanceled;
+                    _userChatInfos = Chat.UserChatInfoCache.ToList();
+                    _userChats = Chat.UserChatsCache.ToList();
+                    RunOnUiThread(() =>
+                    {
+                        _refreshLayout.Refreshing = false;
+                        _textViewError.Visibility = failed ? ViewStates.Visible : ViewStates.Gone;
+                        _textViewNoChat.Visibility = !failed && !_userChatInfos.Any() ? ViewStates.Visible : ViewStates.Gone;
+                        if (_firstLoad)
+                        {
+                            _listView.Adapter = new ChatsAdapter(this, _userChatInfos, _userChats);
+                            _firstLoad = false;
+                        }
+                        else
+                        {
+                            ((ChatsAdapter)_listView.Adapter).Update(_userChatInfos, _userChats);
+                        }
+                    });
+                }
+            });
         }
     }
 }

@@ -148,9 +148,17 @@ namespace DaldeNex.MathPad.Droid
 				LoadAvatarAsync();
 			}	
 
-			// The inbox item starts hidden. LoadUserChatInfoAsync only changes its title.
+			// The inbox item starts hidden. LoadUserChatInfoAsync shows it once chats are loaded.
 			var idInbox = _navigationView.Menu.FindItem(Resource.Id.nav_inbox);
 			idInbox?.SetVisible(false);
+
+			if (Global.CurrentUser != null)
+			{
+				_chatTimer = new Timer(5000);
+				_chatTimer.Elapsed += ChatTimer_Elapsed;
+				_chatTimer.Start();
+				LoadUserChatInfoAsync();
+			}
 
 			// This runs after SetDefaultMenuItem because the popup's OK handler checks whether the
 			// solver builder is active.
@@ -811,6 +819,7 @@ namespace DaldeNex.MathPad.Droid
 							// For example, unread counts of 2, 0 and 3 give the inbox title
 							// followed by "(5)". A total of 0 shows the plain title.
 							var count = userChatInfos.Sum(c => c.UnreadCount);
+							item.SetVisible(true);
 							item.SetTitle(count > 0 ? $"{GetString(Resource.String.menu_inbox)} ({count})" : GetString(Resource.String.menu_inbox));
 						});
 					}

@@ -442,6 +442,7 @@ namespace Android.App
 		public int SmallIcon { get; private set; }
 		public bool AutoCancel { get; private set; }
 		public PendingIntent ContentIntent { get; private set; }
+		internal int Id;
 
 		public class Builder : Java.Lang.Object
 		{
@@ -491,6 +492,9 @@ namespace Android.App
 
 		public virtual void Notify(int id, Notification notification)
 		{
+			// A notification replaces the one shown under the same id.
+			AndroidHost.Notifications.RemoveAll(n => n.Id == id);
+			notification.Id = id;
 			AndroidHost.Notifications.Add(notification);
 		}
 	}
