@@ -328,27 +328,13 @@ namespace Android.Graphics
 		}
 	}
 
-	/// <summary>A path as contours of points; curves are flattened into short lines.</summary>
+	/// <summary>A path as contours of points joined by lines.</summary>
 	public class Path : Java.Lang.Object
 	{
-		const int CurveSteps = 16;
 		internal readonly List<List<PointF>> Contours = new List<List<PointF>>();
-		internal readonly List<bool> Closed = new List<bool>();
-		float _lastX, _lastY;
 
 		public Path()
 		{
-		}
-
-		public Path(Path src)
-		{
-			foreach (var contour in src.Contours)
-			{
-				Contours.Add(new List<PointF>(contour));
-			}
-			Closed.AddRange(src.Closed);
-			_lastX = src._lastX;
-			_lastY = src._lastY;
 		}
 
 		public bool IsEmpty => Contours.Count == 0;
@@ -356,9 +342,6 @@ namespace Android.Graphics
 		public virtual void MoveTo(float x, float y)
 		{
 			Contours.Add(new List<PointF> { new PointF(x, y) });
-			Closed.Add(false);
-			_lastX = x;
-			_lastY = y;
 		}
 
 		public virtual void LineTo(float x, float y)
@@ -368,46 +351,6 @@ namespace Android.Graphics
 				MoveTo(0, 0);
 			}
 			Contours[Contours.Count - 1].Add(new PointF(x, y));
-			_lastX = x;
-			_lastY = y;
-		}
-
-		public virtual void QuadTo(float x1, float y1, float x2, float y2)
-		{
-			float x0 = _lastX, y0 = _lastY;
-			for (int i = 1; i <= CurveSteps; i++)
-			{
-				float t = (float)i / CurveSteps, u = 1 - t;
-				LineTo(u * u * x0 + 2 * u * t * x1 + t * t * x2, u * u * y0 + 2 * u * t * y1 + t * t * y2);
-			}
-		}
-
-		public virtual void CubicTo(float x1, float y1, float x2, float y2, float x3, float y3)
-		{
-			float x0 = _lastX, y0 = _lastY;
-			for (int i = 1; i <= CurveSteps; i++)
-			{
-				float t = (float)i / CurveSteps, u = 1 - t;
-				LineTo(u * u * u * x0 + 3 * u * u * t * x1 + 3 * u * t * t * x2 + t * t * t * x3,
-					u * u * u * y0 + 3 * u * u * t * y1 + 3 * u * t * t * y2 + t * t * t * y3);
-			}
-		}
-
-		public virtual void Close()
-		{
-			if (Contours.Count > 0)
-			{
-				Closed[Closed.Count - 1] = true;
-				var first = Contours[Contours.Count - 1][0];
-				_lastX = first.X;
-				_lastY = first.Y;
-			}
-		}
-
-		public virtual void Reset()
-		{
-			Contours.Clear();
-			Closed.Clear();
 		}
 
 		public virtual void ComputeBounds(RectF bounds, bool exact)
@@ -458,10 +401,6 @@ namespace Android.Graphics
 					for (int i = 1; i < contour.Count; i++)
 					{
 						length += Distance(contour[i - 1], contour[i]);
-					}
-					if (Closed[c] && contour.Count > 1)
-					{
-						length += Distance(contour[contour.Count - 1], contour[0]);
 					}
 				}
 				return length;

@@ -9,7 +9,7 @@ namespace XamSvg.Internals.Utils
 	public static class SVGParserUtils
 	{
 		static readonly Regex Number = new Regex(@"^\s*([-+]?(\d+\.?\d*|\.\d+)([eE][-+]?\d+)?)\s*(px|pt|dp|sp|mm|cm|in|em|%)?\s*$", RegexOptions.Compiled);
-		static readonly Regex PathToken = new Regex(@"[MmLlHhVvCcSsQqTtZz]|[-+]?(\d+\.?\d*|\.\d+)([eE][-+]?\d+)?", RegexOptions.Compiled);
+		static readonly Regex PathToken = new Regex(@"[A-Za-z]|[-+]?(\d+\.?\d*|\.\d+)([eE][-+]?\d+)?", RegexOptions.Compiled);
 
 		/// <summary>The number of an attribute ("12", "12.5px", "50%"), null when missing or not a number.</summary>
 		public static float? extractFloatAttribute(string value)
@@ -26,7 +26,7 @@ namespace XamSvg.Internals.Utils
 			return float.Parse(match.Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture);
 		}
 
-		/// <summary>Builds a Path from SVG path data (M L H V C S Q T Z, absolute and relative).</summary>
+		/// <summary>Builds a Path from SVG path data (M and L, absolute and relative: what the splash logo uses).</summary>
 		public static Path doPath(string s)
 		{
 			var path = new Path();
@@ -37,8 +37,7 @@ namespace XamSvg.Internals.Utils
 			}
 			int i = 0;
 			char command = 'M';
-			float x = 0, y = 0, startX = 0, startY = 0, lastCtrlX = 0, lastCtrlY = 0;
-			char previous = ' ';
+			float x = 0, y = 0;
 			float Next() => float.Parse(tokens[i++], NumberStyles.Float, CultureInfo.InvariantCulture);
 			while (i < tokens.Count)
 			{
@@ -54,8 +53,6 @@ namespace XamSvg.Internals.Utils
 						x = ox + Next();
 						y = oy + Next();
 						path.MoveTo(x, y);
-						startX = x;
-						startY = y;
 						command = relative ? 'l' : 'L';
 						break;
 					case 'L':
@@ -63,71 +60,10 @@ namespace XamSvg.Internals.Utils
 						y = oy + Next();
 						path.LineTo(x, y);
 						break;
-					case 'H':
-						x = ox + Next();
-						path.LineTo(x, y);
-						break;
-					case 'V':
-						y = oy + Next();
-						path.LineTo(x, y);
-						break;
-					case 'C':
-					{
-						float x1 = ox + Next(), y1 = oy + Next(), x2 = ox + Next(), y2 = oy + Next();
-						x = ox + Next();
-						y = oy + Next();
-						path.CubicTo(x1, y1, x2, y2, x, y);
-						lastCtrlX = x2;
-						lastCtrlY = y2;
-						break;
-					}
-					case 'S':
-					{
-						var smooth = "CcSs".IndexOf(previous) >= 0;
-						float x1 = smooth ? 2 * x - lastCtrlX : x, y1 = smooth ? 2 * y - lastCtrlY : y;
-						float x2 = ox + Next(), y2 = oy + Next();
-						x = ox + Next();
-						y = oy + Next();
-						path.CubicTo(x1, y1, x2, y2, x, y);
-						lastCtrlX = x2;
-						lastCtrlY = y2;
-						break;
-					}
-					case 'Q':
-					{
-						float x1 = ox + Next(), y1 = oy + Next();
-						x = ox + Next();
-						y = oy + Next();
-						path.QuadTo(x1, y1, x, y);
-						lastCtrlX = x1;
-						lastCtrlY = y1;
-						break;
-					}
-					case 'T':
-					{
-						var smooth = "QqTt".IndexOf(previous) >= 0;
-						float x1 = smooth ? 2 * x - lastCtrlX : x, y1 = smooth ? 2 * y - lastCtrlY : y;
-						x = ox + Next();
-						y = oy + Next();
-						path.QuadTo(x1, y1, x, y);
-						lastCtrlX = x1;
-						lastCtrlY = y1;
-						break;
-					}
-					case 'Z':
-						path.Close();
-						x = startX;
-						y = startY;
-						if (i < tokens.Count && !char.IsLetter(tokens[i][0]))
-						{
-							i++;
-						}
-						break;
 					default:
 						i++;
 						break;
 				}
-				previous = command;
 			}
 			return path;
 		}
