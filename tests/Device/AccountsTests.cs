@@ -96,6 +96,30 @@ namespace MathPad.Tests.Device
         }
 
         [Fact]
+        public void Login_SavedLoginRefusedAtStart_FilledInFormShowsRefusal()
+        {
+            var userName = NewUser();
+            var data = _phones.NewDataDirectory();
+            using (var phone = _phones.Start(data))
+            {
+                Send(phone, "screen", "menu nav_login", "type textView1 " + userName, "type tvPassword secret", "tap btnSignin");
+            }
+            lock (_phones.Server.Store.Lock)
+            {
+                _phones.Server.Store.FindUser(userName).Password = "changed";
+            }
+            using (var phone = _phones.Start(data))
+            {
+                var screen = Send(phone, "screen", "menu nav_login");
+                Assert.Contains("tvPassword edit \"secret\"", screen);
+                screen = phone.Send("tap btnSignin");
+                Assert.DoesNotContain("crash:", screen);
+                Assert.StartsWith("activity: LoginActivity", screen);
+                Assert.Contains("toast: Wrong user name or password.", screen);
+            }
+        }
+
+        [Fact]
         public void Register_SignsIn()
         {
             var userName = "r" + Guid.NewGuid().ToString("N").Substring(0, 8);

@@ -137,8 +137,7 @@ namespace DaldeNex.MathPad.Droid
             }
 
             var inputManager = (InputMethodManager)GetSystemService(Context.InputMethodService);
-            // CurrentFocus is null when no view has focus, which makes this line throw.
-            var token = CurrentFocus.WindowToken;
+            var token = CurrentFocus?.WindowToken;
             if (token != null)
             {
                 inputManager.HideSoftInputFromWindow(token, HideSoftInputFlags.NotAlways);
