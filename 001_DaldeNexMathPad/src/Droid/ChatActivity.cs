@@ -146,8 +146,13 @@ namespace DaldeNex.MathPad.Droid
 
         async void ChatTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            // The timer is stopped so a new tick cannot start while this load is still running.
+            // The timer is stopped so a new tick cannot start while this load is still running;
+            // once the chat is closed it stays stopped.
             _chatTimer.Stop();
+            if (IsFinishing)
+            {
+                return;
+            }
             await LoadUnreadMessagesAsync();
             _chatTimer.Start();
         }
