@@ -268,7 +268,8 @@ namespace EduServer
     }
 
     /// <summary>
-    /// Recursive descent: sum of products of signed primaries; a primary right after another one multiplies (2x, 2(x+1)).
+    /// Recursive descent: sum of products of signed primaries; a primary right after another one multiplies (2x, 2(x+1)),
+    /// except a fraction of numbers right after a number, which adds to it as in a mixed number (2 1/2 is 5/2).
     /// </summary>
     class ExpressionParser
     {
@@ -328,8 +329,17 @@ namespace EduServer
                 }
                 else if (Peek != null && Peek.Kind != TokenKinds.Operator && Peek.Kind != TokenKinds.Close)
                 {
-                    chain.Operators.Add('*');
-                    chain.Operands.Add(ParseUnary());
+                    Expr next = ParseUnary();
+                    int last = chain.Operands.Count - 1;
+                    if (chain.Operands[last] is NumberExpr && next is FractionExpr fraction && fraction.Numerator is NumberExpr && fraction.Denominator is NumberExpr)
+                    {
+                        chain.Operands[last] = new ChainExpr { IsSum = true, Operators = { '+', '+' }, Operands = { chain.Operands[last], next } };
+                    }
+                    else
+                    {
+                        chain.Operators.Add('*');
+                        chain.Operands.Add(next);
+                    }
                 }
                 else
                 {
