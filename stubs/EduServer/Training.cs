@@ -50,7 +50,17 @@ namespace EduServer
         }
 
         /// <summary>
-        /// Products use the app keyboard's sign (·), so that a problem typed again reads as the same MathML.
+        /// k*x + m (k > 0) as the core saves it typed on the keyboard: a coefficient and x are one leaf, saved as a row.
+        /// </summary>
+        static string TypedLinear(int k, int m)
+        {
+            string term = k == 1 ? MathMl.Mi("x") : MathMl.Row(N(k), MathMl.Mi("x"));
+            return m == 0 ? term : term + MathMl.Mo(m < 0 ? "−" : "+") + N(Math.Abs(m));
+        }
+
+        /// <summary>
+        /// Products use the app keyboard's sign (·) and terms in x the core's shape, so that a problem typed again
+        /// reads as the same MathML.
         /// </summary>
         public static string MakeProblem(string type, DifficultyLevelsDto level)
         {
@@ -78,11 +88,11 @@ namespace EduServer
             int k = Next(2, 9), m = Next(1, 15);
             if (level < DifficultyLevelsDto.Hard)
             {
-                return MathMl.Math(MathMl.Linear(k, m, "x", true), MathMl.Mo("="), MathMl.Signed(k * x + m, true));
+                return MathMl.Math(TypedLinear(k, m), MathMl.Mo("="), MathMl.Signed(k * x + m, true));
             }
             int c = Next(1, k - 1);
             int d = k * x + m - c * x;
-            return MathMl.Math(MathMl.Linear(k, m, "x", true), MathMl.Mo("="), MathMl.Linear(c, d, "x", true));
+            return MathMl.Math(TypedLinear(k, m), MathMl.Mo("="), TypedLinear(c, d));
         }
 
         /// <summary>
