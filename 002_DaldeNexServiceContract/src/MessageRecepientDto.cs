@@ -12,7 +12,7 @@ namespace DaldeNex.ServiceContract
         public String UserLogin { get; set; }
 
         /// <summary>
-        /// Read is the only member; the default value 0 has no name.
+        /// Unread (the default 0) until the recipient reads the message.
         /// </summary>
         [DataMember]
         public RecepientStatusesDto Status { get; set; }

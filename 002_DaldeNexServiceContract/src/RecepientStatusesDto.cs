@@ -6,8 +6,10 @@ namespace DaldeNex.ServiceContract
     public enum RecepientStatusesDto
     {
         /// <summary>
-        /// Starts at 1, so the default 0 is not a named status.
+        /// The default 0: the message is not read yet.
         /// </summary>
+        [EnumMember]
+        Unread = 0,
         [EnumMember]
         Read = 1
     }

@@ -200,6 +200,10 @@ namespace MathPad.Tests.EduServer
             Assert.Equal("Hello", last.Body);
             Assert.Equal(userName, last.CreatedBy);
             Assert.Equal(HttpStatusCode.NotFound, Assert.Throws<WebApiProxyResponseException>(() => api.GetChatMessages("none")).StatusCode);
+
+            // A recipient of a message not read yet (status unset) goes through the data contract.
+            new System.Runtime.Serialization.DataContractSerializer(typeof(MessageRecepientDto))
+                .WriteObject(new System.IO.MemoryStream(), new MessageRecepientDto { MessageId = last.MessageId, UserLogin = userName });
         }
 
         [Fact]
