@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading;
 using Xunit;
 
@@ -30,6 +31,22 @@ namespace MathPad.Tests.Device
                 // The chat polls every 5 s of real time; after a poll the message still shows once.
                 Thread.Sleep(5600);
                 Assert.Contains("list, 2 rows", phone.Send("screen"));
+            }
+        }
+
+        [Fact]
+        public void Chat_WithNoMessages_OpensAgain()
+        {
+            var api = _phones.Server.SignedIn(out var userName);
+            _phones.Server.Store.Chats.Single(c => c.Members.Any(u => u.UserName == userName)).Messages.Clear();
+            using (var phone = InboxTests.SignedIn(_phones, api, userName))
+            {
+                phone.Send("menu nav_inbox");
+                Assert.Contains("listViewChat list, 0 rows", phone.Send("item listViewChats 0"));
+                phone.Send("back");
+                var again = phone.Send("item listViewChats 0");
+                Assert.Contains("listViewChat list, 0 rows", again);
+                Assert.DoesNotContain("textViewError", again);
             }
         }
     }

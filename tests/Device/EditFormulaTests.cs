@@ -47,6 +47,9 @@ namespace MathPad.Tests.Device
                 Send(phone, "key 67", "key 67", "key 67", "key 67", "key 67", "key 67", "key 200003", "key 8", "key 9", "key 10");
                 Assert.Contains("drew: 23\n", Send(phone, "touch main_input_math_editor 2 20", "key 112"));
                 Assert.Contains("drew: 3\n", Send(phone, "touch main_input_math_editor 20 20", "key 67"));
+
+                // A touch below "123", left of its right end (70 px is 35 dp), puts the caret before it too.
+                Assert.Contains("drew: 23\n", Send(phone, "key 8", "key 9", "touch main_input_math_editor 70 45", "key 112"));
             }
         }
     }

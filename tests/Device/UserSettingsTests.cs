@@ -46,6 +46,17 @@ namespace MathPad.Tests.Device
         }
 
         [Fact]
+        public void UserNameWithTwoSpaces_GetsADrawnAvatar()
+        {
+            var api = _phones.Server.NewApi();
+            api.Register(new DaldeNex.ServiceContract.RegistrationDto { UserName = "Ann  Lee", Email = "ann.lee@mail.test", Password = "secret", Culture = "en" });
+            using (var phone = InboxTests.SignedIn(_phones, api, "Ann  Lee"))
+            {
+                Assert.Contains("menuHeaderAvatar CircleImageView image 200x200", phone.Screen);
+            }
+        }
+
+        [Fact]
         public void CameraPhoto_IsUploaded_FromServerNextTime_ThenRemoved()
         {
             var photo = TinyPng(_phones.NewDataDirectory(), 4, 5);

@@ -49,7 +49,12 @@ namespace DaldeNex.MathPad.Droid
 			RedrawNow();
 			
 			var scrollView = FindHorizontalScrollView();
-			scrollView?.Post(() => scrollView.ScrollTo(Convert.ToInt32(_caretRectangle.Left), Convert.ToInt32(_caretRectangle.Top)));
+			scrollView?.Post(() =>
+			{
+				// With no end point the caret has no rectangle, and there is nothing to scroll to.
+				if (_caretRectangle != null)
+					scrollView.ScrollTo(Convert.ToInt32(_caretRectangle.Left), Convert.ToInt32(_caretRectangle.Top));
+			});
 		}
 
 		HorizontalScrollView FindHorizontalScrollView()

@@ -89,9 +89,8 @@ namespace DaldeNex.MathPad.Droid
 					}
 
 					var chatInfo = userChatInfo.FirstOrDefault (e => e.ChatId == chatId);
-					// A chat info must hold at least one last message, because First throws on an
-					// empty list.
-					Guid? serverLastMessageId = chatInfo?.LastMessages.First ().MessageId;
+					// A chat info with no last message gives no id, as a missing chat info does.
+					Guid? serverLastMessageId = chatInfo?.LastMessages.FirstOrDefault ()?.MessageId;
 
 					var cachedLastMessage = cachedMessages.OrderByDescending (e => e.CreatedDateTime).FirstOrDefault ();
 

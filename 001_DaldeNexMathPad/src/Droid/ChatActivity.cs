@@ -71,7 +71,7 @@ namespace DaldeNex.MathPad.Droid
             }
         }
 
-        void SubmitButton_Click(object sender, EventArgs e)
+        async void SubmitButton_Click(object sender, EventArgs e)
         {
             try
             {
@@ -86,7 +86,9 @@ namespace DaldeNex.MathPad.Droid
                     return;
                 }
 
-                Global.Api.AddMessage(_chatId, _textEditor.Text);
+                // The blocking server call runs on a worker thread, off the UI thread.
+                var body = _textEditor.Text;
+                await Task.Run(() => Global.Api.AddMessage(_chatId, body));
 
                 // The reloaded chat infos name the sent message as the newest, so the load
                 // fetches it with the server's id and time and appends it once.
@@ -142,6 +144,14 @@ namespace DaldeNex.MathPad.Droid
 
                 _chatTimer.Start();
             });
+        }
+
+        protected override void OnDestroy()
+        {
+            // The poll ends with the screen; a load still running restarts it once, and its next
+            // tick sees IsFinishing.
+            _chatTimer.Stop();
+            base.OnDestroy();
         }
 
         async void ChatTimer_Elapsed(object sender, ElapsedEventArgs e)

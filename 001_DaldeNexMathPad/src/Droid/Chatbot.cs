@@ -313,7 +313,7 @@ namespace DaldeNex.MathPad.Droid
             TrimChat();
             _mathChatAdapter.NotifyDataSetChanged();
 
-            _lastProblemType = problemType;
+            _lastProblemType = problemType ?? _lastProblemType;
             _firstProblemToSolve = false;
         }
 

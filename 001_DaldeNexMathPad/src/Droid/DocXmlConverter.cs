@@ -107,7 +107,7 @@ namespace DaldeNex.MathPad.Droid
             if (node.NodeType == XmlNodeType.Text)
             {
                 // Create label for text
-                var textView = GetTextView(node.ToString());
+                var textView = GetTextView(((XText)node).Value);
                 return textView;
             }
 

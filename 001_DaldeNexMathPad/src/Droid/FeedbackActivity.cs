@@ -78,6 +78,7 @@ namespace DaldeNex.MathPad.Droid
 				});
 
 				EnableUi (sendButton);
+				dialog.Dismiss ();
 
 				// Only ratings above 4 offer the store prompt, and not when the user opted out or
 				// has already rated.

@@ -31,7 +31,7 @@ namespace DaldeNex.MathPad.Droid
         {
             // The window feature must be requested before base.OnCreate and setting content.
             RequestWindowFeature(WindowFeatures.NoTitle);
-            SupportActionBar.Hide();
+            SupportActionBar?.Hide();
             base.OnCreate(bundle);
 
             SetContentView(Resource.Layout.login_view);

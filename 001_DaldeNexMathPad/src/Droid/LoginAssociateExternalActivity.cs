@@ -30,7 +30,7 @@ namespace DaldeNex.MathPad.Droid
         protected override void OnCreate(Bundle bundle)
         {
             RequestWindowFeature(WindowFeatures.NoTitle);
-            SupportActionBar.Hide();
+            SupportActionBar?.Hide();
 
             base.OnCreate(bundle);
 

@@ -459,7 +459,7 @@ namespace DaldeNex.MathPad.Droid
 						Global.OnLogout();
 					}
 					var intent = new Intent(this, typeof(LoginActivity));
-					intent.AddFlags(ActivityFlags.ClearTask);
+					intent.AddFlags(ActivityFlags.ClearTask | ActivityFlags.NewTask);
 					StartActivity(intent);
 					Finish();
 				}

@@ -284,7 +284,9 @@ namespace DaldeNex.MathPad.Droid
                     // let expression view performed item click as well
                     mathEditor.Click += (sender, args) =>
                     {
-                        _listView.PerformItemClick(chatbubbleView, position, GetItemId(position));
+                        // The message's current index, as earlier items may have been removed since.
+                        var currentPosition = _itemsSource.IndexOf(chatMessage);
+                        _listView.PerformItemClick(chatbubbleView, currentPosition, GetItemId(currentPosition));
                     };
                 }
             }

@@ -132,8 +132,8 @@ namespace DaldeNex.MathPad.Droid
 				{
 					var arguments = new HandleArguments(selection);
 
-					// Compares the pixel touch value with the tree's position and width as stored.
-					if (pixelX >= topLeftAbs.X + mathTree.Size.Width)
+					// Compares the touch, in dp, with the tree's position and width, which are in dp.
+					if (PxDpConverter.ConvertPixelsToDp(pixelX) >= topLeftAbs.X + mathTree.Size.Width)
 						arguments.SetSelection(mathTree, CaretLocations.After);
 					else
 						arguments.SetSelection(mathTree, CaretLocations.Before);

@@ -227,13 +227,17 @@ namespace DaldeNex.MathPad.Droid
             // size plus a 2 dp pad sets an exact measured size in pixels.
             var widthDp = PxDpConverter.ConvertPixelsToDp(MeasureSpec.GetSize(widthMeasureSpec));
             var mathTree = this.MathTree;
-            // When there is no tree, SetMeasuredDimension is never called.
+            // When there is no tree, the base measure sets the dimension.
             if (mathTree != null)
             {
                 mathTree.Measure(new CallContext(this.MathTreeBuilderListener, widthDp, DroidDrawingContext.GetParenthesisWidth));
                 var width = Convert.ToInt32(PxDpConverter.ConvertDpToPixel(Convert.ToSingle(mathTree.Size.Width + 2)));
                 var height = Convert.ToInt32(PxDpConverter.ConvertDpToPixel(Convert.ToSingle(mathTree.Size.Height + 2)));
                 base.OnMeasure(MeasureSpec.MakeMeasureSpec(width, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(height, MeasureSpecMode.Exactly));
+            }
+            else
+            {
+                base.OnMeasure(widthMeasureSpec, heightMeasureSpec);
             }
         }
 
@@ -429,13 +433,13 @@ namespace DaldeNex.MathPad.Droid
         }
 
         /// <summary>
-        /// In editable mode the base handler is not called, and the caret and selection follow the
-        /// focus instead.
+        /// In editable mode the caret and selection also follow the focus.
         /// </summary>
         protected override void OnFocusChanged(bool gainFocus, FocusSearchDirection direction, Rect previouslyFocusedRect)
         {
             if (!this.IsReadOnly)
             {
+                base.OnFocusChanged(gainFocus, direction, previouslyFocusedRect);
                 if (this.HasFocus)
                 {
                     this.ShowCaretAndSelection();

@@ -19,8 +19,12 @@ namespace DaldeNex.MathPad.Droid
         public override void OnMessageReceived(RemoteMessage message)
         {
             // Only the notification payload's body is used; data-only messages have no
-            // notification part.
-            SendNotification(message.GetNotification().Body);
+            // notification part and show nothing.
+            var notification = message.GetNotification();
+            if (notification != null)
+            {
+                SendNotification(notification.Body);
+            }
         }
 
         void SendNotification(string messageBody)

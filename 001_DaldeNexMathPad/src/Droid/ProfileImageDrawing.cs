@@ -11,9 +11,8 @@ namespace DaldeNex.MathPad.Droid
         {
             try
             {
-                // Initials from each space-separated word; consecutive spaces give an empty word
-                // and s[0] then throws.
-                string abbreviation = string.Join("", userName.Split(' ').Select(s => s[0]).ToArray()).ToUpper();
+                // Initials from each space-separated word; empty words between spaces are skipped.
+                string abbreviation = string.Join("", userName.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s[0]).ToArray()).ToUpper();
 
                 #region GetBitmap
 

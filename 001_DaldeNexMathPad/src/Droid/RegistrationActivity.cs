@@ -23,7 +23,7 @@ namespace DaldeNex.MathPad.Droid
 		{
 			// The window feature is requested before base.OnCreate, as Android requires.
 			RequestWindowFeature(WindowFeatures.NoTitle);
-			SupportActionBar.Hide();
+			SupportActionBar?.Hide();
 			base.OnCreate(bundle);
 
 			SetContentView(Resource.Layout.Registration);

@@ -50,7 +50,7 @@ namespace DaldeNex.MathPad.Droid
         {
             // Window features must be requested before base.OnCreate and SetContentView.
             RequestWindowFeature(WindowFeatures.NoTitle);
-            SupportActionBar.Hide();
+            SupportActionBar?.Hide();
             base.OnCreate(bundle);
             SetContentView(Resource.Layout.startup);
             _stopwatch = new Stopwatch();

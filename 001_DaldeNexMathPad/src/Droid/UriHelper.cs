@@ -23,7 +23,7 @@ namespace DaldeNex.MathPad.Droid
 
             return uri.TrimStart(new[] { '?', '#' })
                .Split(new[] { '&', ';', '#' }, StringSplitOptions.RemoveEmptyEntries)
-               .Select(parameter => parameter.Split(new[] { '=' }, StringSplitOptions.RemoveEmptyEntries))
+               .Select(parameter => parameter.Split(new[] { '=' }, StringSplitOptions.None))
                .GroupBy(parts => parts[0], parts => parts.Length > 2 ? string.Join("=", parts, 1, parts.Length - 1) : (parts.Length > 1 ? parts[1] : ""))
                .ToDictionary(grouping => grouping.Key, grouping => string.Join(",", grouping));
         }

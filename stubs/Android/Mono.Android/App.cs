@@ -139,6 +139,10 @@ namespace Android.App
 		{
 		}
 
+		protected virtual void OnSaveInstanceState(Bundle outState)
+		{
+		}
+
 		public virtual void OnBackPressed()
 		{
 			Finish();

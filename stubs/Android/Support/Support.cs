@@ -200,7 +200,8 @@ namespace Android.Support.V7.App
 			SupportToolbar = toolbar;
 		}
 
-		public virtual ActionBar SupportActionBar => _actionBar;
+		/// <summary>As in AppCompat: a window whose title feature was removed has no action bar.</summary>
+		public virtual ActionBar SupportActionBar => TitleFeatureRemoved ? null : _actionBar;
 	}
 
 	public class ActionBarDrawerToggle : Java.Lang.Object, DrawerLayout.IDrawerListener

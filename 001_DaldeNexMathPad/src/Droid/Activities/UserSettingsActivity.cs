@@ -75,6 +75,11 @@ namespace DaldeNex.MathPad.Droid.Activities
         protected override void OnCreate(Bundle bundle)
         {
             base.OnCreate(bundle);
+            // A screen made again while the camera was open finds its output file in the saved state.
+            if (bundle?.GetString("CameraFile") != null)
+            {
+                _file = new Java.IO.File(bundle.GetString("CameraFile"));
+            }
             SetContentView(Resource.Layout.user_settings);
             var toolbar = (Android.Support.V7.Widget.Toolbar)FindViewById(Resource.Id.toolbar);
             SetSupportActionBar(toolbar);
@@ -322,6 +327,15 @@ namespace DaldeNex.MathPad.Droid.Activities
                 MessageBox.ShowToastError(this, GetString(Resource.String.OperationFailure));
 
                 return null;
+            }
+        }
+
+        protected override void OnSaveInstanceState(Bundle outState)
+        {
+            base.OnSaveInstanceState(outState);
+            if (_file != null)
+            {
+                outState.PutString("CameraFile", _file.Path);
             }
         }
 

@@ -125,7 +125,7 @@ namespace DaldeNex.MathPad.Droid.UiBuilders
         /// The editor is cleared and locked while the request runs and always unlocked in finally,
         /// even if the call fails.
         /// </summary>
-        public async void SolveProblem(IMathTreeElement mathTree)
+        public async Task SolveProblem(IMathTreeElement mathTree)
         {
             string mathMl = null;
 
@@ -164,8 +164,8 @@ namespace DaldeNex.MathPad.Droid.UiBuilders
         }
 
         /// <summary>
-        /// Returns without solving when validation fails. The overload it calls is async void, so
-        /// its exceptions do not reach this catch; it handles them itself.
+        /// Returns without solving when validation fails. The overload it awaits handles its own
+        /// exceptions, and the editor is unlocked once the request has finished.
         /// </summary>
         public async void SolveProblem()
         {
@@ -176,7 +176,7 @@ namespace DaldeNex.MathPad.Droid.UiBuilders
                 if (!_mathTreeValidator.ValidateMathTree(mathTree))
                     return;
 
-                this.SolveProblem(mathTree);
+                await this.SolveProblem(mathTree);
             }
             catch (Exception ex)
             {

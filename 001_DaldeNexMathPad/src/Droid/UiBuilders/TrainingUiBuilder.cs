@@ -168,7 +168,8 @@ namespace DaldeNex.MathPad.Droid.UiBuilders
         /// <summary>
         /// Without force, choosing the topic already shown does nothing. The type is compared
         /// ignoring case, so a change of Level alone is dropped. Activate passes force so the first
-        /// problem always loads.
+        /// problem always loads, and so does the go-forward popup, whose suggestion may keep the
+        /// topic and change the level.
         /// </summary>
         void SetCurrentMathProblemTypeConfig(DaldeNex.ServiceContract.MathProblemTypeConfigDto config, bool force)
         {
@@ -183,8 +184,7 @@ namespace DaldeNex.MathPad.Droid.UiBuilders
             this._currentMathProblemTypeConfig = config;
             this._context.Title = problemType.Name;
             this._difficultyLevelTextView.Text = GetDifficultyLevelText(this._currentMathProblemTypeConfig.Level);
-            // The next problem loads in the background, while RefreshRating runs at once on the
-            // calling thread.
+            // The next problem and the rating load in the background.
             GetNextProblemToSolve();
             RefreshRating();
         }
@@ -260,7 +260,7 @@ namespace DaldeNex.MathPad.Droid.UiBuilders
             }
         }
         
-        void RefreshRating()
+        async void RefreshRating()
         {
             DaldeNex.ServiceContract.MathProblemTypeConfigDto c = this._currentMathProblemTypeConfig;
             if (c == null)
@@ -271,8 +271,9 @@ namespace DaldeNex.MathPad.Droid.UiBuilders
             
             try
             {
-                // This is a blocking service call made on the caller's thread.
-                DaldeNex.ServiceContract.RatingDto rating = this._eduApi.GetRating(c.Type);
+                // The blocking service call runs on a worker thread; the views are updated back on
+                // the caller's thread.
+                DaldeNex.ServiceContract.RatingDto rating = await Task.Run(() => this._eduApi.GetRating(c.Type));
                 if (rating != null)
                 {
                     this._ratingTextView.Text = Convert.ToString(rating.Rating);
@@ -526,7 +527,7 @@ namespace DaldeNex.MathPad.Droid.UiBuilders
                 // suggested topic.
                 AlertDialog.Builder builder = new AlertDialog.Builder(_context);
                 builder.SetView(this._context.LayoutInflater.Inflate(Resource.Layout.go_forward_dialog, null));
-                builder.SetCancelable(false).SetPositiveButton(Resource.String.ok_1, (o, e) => this.SetCurrentMathProblemTypeConfig(config, false));
+                builder.SetCancelable(false).SetPositiveButton(Resource.String.ok_1, (o, e) => this.SetCurrentMathProblemTypeConfig(config, true));
                 // Showing a dialog on a finishing activity throws, so the dialog is built but not
                 // shown then.
                 if (this._context.IsFinishing)
