@@ -26,8 +26,8 @@ namespace DaldeNex.MathPad.Droid
         private readonly Activity _context;
 
         /// <summary>
-        /// Rows are cached per chat info object; Update replaces the items but keeps this cache, so
-        /// a row only rebuilds for an object not seen before.
+        /// Rows are cached per chat info object; Update replaces the items and drops the rows of
+        /// objects no longer listed, so a row only rebuilds for an object not seen before.
         /// </summary>
         private readonly Dictionary<UserChatInfoDto, View> _views = new Dictionary<UserChatInfoDto, View>();
 
@@ -160,6 +160,10 @@ namespace DaldeNex.MathPad.Droid
         /// </summary>
         public void Update(List<UserChatInfoDto> userChatInfos, List<ChatDto> userChats)
         {
+            foreach (var gone in _views.Keys.Except(userChatInfos).ToList())
+            {
+                _views.Remove(gone);
+            }
             _items.Clear();
             _items.AddRange(userChatInfos);
             _userChats.Clear();
