@@ -167,6 +167,8 @@ namespace DaldeNex.MathPad.Droid
         {
             var bitmap = BitmapFactory.DecodeResource(_context.Resources, resourceId);
             Canvas.DrawBitmap(bitmap, left, top, _paints.GetNonDisposablePaint(new MathEditor.Core.Pen(MathEditor.Core.Brush.Black, 1d)));
+            //NOTE: Dispose Bitmap instance, since a new one is decoded on each call
+            bitmap.Dispose();
         }
 
         /// <summary>
