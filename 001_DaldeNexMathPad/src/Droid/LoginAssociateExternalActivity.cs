@@ -103,13 +103,14 @@ namespace DaldeNex.MathPad.Droid
                 if (IsFinishing)
                 {
                     //the screen has already been closed, so we can't redirect anywhere
+                    dialog.Dismiss();
                     return;
                 }
 
                 // The login is saved only after the server accepted the registration, so a failed
                 // call leaves nothing stored.
                 _credentialStore.SaveExternalLogin(login, _prodiver);
-                dialog.Hide();
+                dialog.Dismiss();
 
                 try
                 {

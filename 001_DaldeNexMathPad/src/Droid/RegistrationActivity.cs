@@ -146,11 +146,14 @@ namespace DaldeNex.MathPad.Droid
 				// If the activity closed during the network call, credentials are not saved and no
 				// navigation happens.
 				if (IsFinishing)
+				{
+					dialog.Dismiss();
 					return;
+				}
 
 				_credentialStore.SaveCredentials(login, password);
 
-				dialog.Hide();
+				dialog.Dismiss();
 
 				try
 				{
