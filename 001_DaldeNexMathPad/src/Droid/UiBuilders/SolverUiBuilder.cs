@@ -316,7 +316,7 @@ namespace DaldeNex.MathPad.Droid.UiBuilders
                     solverResult.AlternativeActions.Select(e => new SolverActionListItem(e)).ToArray());
                 actionsListView.Adapter = adapter;
 
-                actionsListView.ItemClick += (sender, args) =>
+                actionsListView.ItemClick += async (sender, args) =>
                 {
                     // The item is looked up by position; a null result closes the dialog without a
                     // new request.
@@ -325,9 +325,17 @@ namespace DaldeNex.MathPad.Droid.UiBuilders
 
                     if (listItem != null)
                     {
-                        // The task is not awaited, so a failure on this path reaches neither
-                        // analytics nor the chat through this handler.
-                        SolveAsync(solverParams.MathMl, listItem.Action.Code);
+                        // A failure of the request goes to analytics and to the chat, as in
+                        // SolveProblem.
+                        try
+                        {
+                            await SolveAsync(solverParams.MathMl, listItem.Action.Code);
+                        }
+                        catch (Exception ex)
+                        {
+                            Analytics.OnException("Unable to solve a problem.", ex);
+                            _chatbot.OnError(ex);
+                        }
                     }
                 };
 
