@@ -175,8 +175,8 @@ namespace DaldeNex.MathPad.Droid
                     {
                         registrationActivity.PutExtra("CONTEXT", _context);
                     }
-                    // ClearTask only has an effect together with NewTask, which is not set here.
-                    registrationActivity.AddFlags(ActivityFlags.ClearTask);
+                    // ClearTask with NewTask drops the earlier screens, so Back cannot return to them.
+                    registrationActivity.AddFlags(ActivityFlags.ClearTask | ActivityFlags.NewTask);
                     StartActivity(registrationActivity);
 
                     // Finishing keeps Back from returning to the login screen.
