@@ -7,7 +7,7 @@ using Mathematics.MathEditor.Core;
 namespace DaldeNex.MathPad.Droid
 {
 	/// <summary>
-	/// Selection highlight layer, drawn only while a range is selected.
+	/// Selection highlight layer, drawn only while it is shown and a range is selected.
 	/// </summary>
 	class SelectionView : View, IMathEditorLayer
 	{
@@ -63,6 +63,9 @@ namespace DaldeNex.MathPad.Droid
 
 		protected override void OnDraw(Canvas canvas)
 		{
+			if (!_isVisible)
+				return;
+
 			Measure();
 
 			// A null or empty rectangle means there is no range selection, so nothing is drawn.
