@@ -383,13 +383,17 @@ namespace DaldeNex.MathPad.Droid
         public bool Remove(ChatMessage message)
         {
             // The cached view is discarded together with the message, so re-adding that same
-            // message object builds a new view.
+            // message object builds a new view; an ad in it is destroyed.
+            if (_views.TryGetValue(message, out var view))
+                view.FindViewById<AdView>(Resource.Id.adView)?.Destroy();
             _views.Remove(message);
             return _itemsSource.Remove(message);
         }
 
         public void RemoveAll()
         {
+            foreach (var view in _views.Values)
+                view.FindViewById<AdView>(Resource.Id.adView)?.Destroy();
             _views.Clear();
             _itemsSource.Clear();
         }

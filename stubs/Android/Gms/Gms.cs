@@ -51,6 +51,11 @@ namespace Android.Gms.Ads
 			IsLoaded = true;
 			Android.Runtime.AndroidHost.Post(() => AdListener?.OnAdLoaded());
 		}
+
+		/// <summary>Placeholder: no ad state to release.</summary>
+		public virtual void Destroy()
+		{
+		}
 	}
 
 	public sealed class AdView : BaseAdView
