@@ -228,6 +228,7 @@ namespace DaldeNex.MathPad.Droid
                             {
                                 // hide browser
                                 localWebView.Visibility = ViewStates.Gone;
+                                localWebView.Destroy();
                                 // A provider login of an unregistered user counts as not logged
                                 // in.
                                 if (user.HasRegistered)
@@ -243,6 +244,7 @@ namespace DaldeNex.MathPad.Droid
                             {
                                 // hide browser
                                 localWebView.Visibility = ViewStates.Gone;
+                                localWebView.Destroy();
                                 autoResetEvent.Set();
                             },
                             null));

@@ -255,6 +255,11 @@ namespace Android.Webkit
 			Url = url;
 			AndroidHost.WebViewLoader?.Invoke(this, WebViewClient, url);
 		}
+
+		/// <summary>Placeholder: no page state to release.</summary>
+		public virtual void Destroy()
+		{
+		}
 	}
 }
 
