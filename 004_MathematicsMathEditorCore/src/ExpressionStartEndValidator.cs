@@ -85,8 +85,9 @@ namespace Mathematics.MathEditor.Core
                 validation.MarkInvalid(message);
                 element.Foreground = _highlightBrush;
             }
-            else
+            else if (element != ((Row)element.Parent).Elements.First())
             {
+                // A single element was checked as the first one too; its highlight stays.
                 element.Foreground = null;
             }
         }

@@ -164,7 +164,7 @@ namespace Mathematics.MathEditor.Core
             {
                 if (command == MathEditorCommands.NavigateLeft)
                 {
-                    if (arguments.End.CaretLocation == CaretLocations.Before)
+                    if (arguments.End.CaretLocation == CaretLocations.After)
                     {
                         arguments.SetSelection(denominator, CaretLocations.Before);
                         return new CommandResult(true);

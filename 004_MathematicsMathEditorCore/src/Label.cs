@@ -43,7 +43,7 @@ namespace Mathematics.MathEditor.Core
         {
             var point = new Point(location.X, location.Y);
             point.Offset(XOffset, YOffset);
-            dc.DrawText(Text, point, FontFamily, FontStyle.Normal, FontSize, Brush.Black);
+            dc.DrawText(Text, point, FontFamily, FontStyle.Normal, FontSize, Foreground);
         }
 
         public override IMathTreeElement Copy()

@@ -93,7 +93,7 @@ namespace Mathematics.MathEditor.Core
                     : "W";
 
                 double middleLine;
-                Size = GetStringSize(forMeasure, FontStyle, out middleLine);
+                Size = GetStringSize(forMeasure, forMeasure == _watermark ? FontStyle.Italic : FontStyle, out middleLine);
             }
             else
             {
@@ -385,7 +385,7 @@ namespace Mathematics.MathEditor.Core
                 for (int i = 0; i < text.Length; i++)
                 {
                     var ch = text[i];
-                    var chWidth = GetWidth(ch.ToString(), IsItalic(ch) ? FontStyle.Italic : FontStyle.Normal);
+                    var chWidth = GetWidth(ch.ToString(), !IsDecimalSeparator(ch) && IsItalic(ch) ? FontStyle.Italic : FontStyle.Normal);
 
                     if (currX <= point.X && point.X <= currX + chWidth)
                     {

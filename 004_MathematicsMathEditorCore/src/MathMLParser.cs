@@ -431,9 +431,12 @@ namespace Mathematics.MathEditor.Core
                     {
                         throw new Exception("MTable with multiple columns is not supported");
                     }
-                    // If the cell is empty, FirstOrDefault returns null and Parse fails on the
-                    // null node.
-                    parsedTable.Add(Parse(rowElements[0].Elements().FirstOrDefault()));
+                    // An empty cell is skipped like a row with no mtd.
+                    var cell = rowElements[0].Elements().FirstOrDefault();
+                    if (cell != null)
+                    {
+                        parsedTable.Add(Parse(cell));
+                    }
                 }
             }
             // A table whose rows are all empty or missing throws rather than returning an empty

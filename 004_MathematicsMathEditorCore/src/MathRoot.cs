@@ -53,9 +53,8 @@ namespace Mathematics.MathEditor.Core
         {
             get 
             {
-                // The index is dereferenced without a null check, so a root built without an index
-                // throws here and in Measure, Draw, Copy and DeepWalkDown.
-                if (!Index.IsFilled)
+                // A root built without an index is filled when its radicand is.
+                if (Index != null && !Index.IsFilled)
                 {
                     return false;
                 }
@@ -72,9 +71,9 @@ namespace Mathematics.MathEditor.Core
         {
             var main = new Point(location.X, location.Y);
             main.Offset(XOffset, YOffset);
-            // The index is drawn at this element's own origin; its offsets were set relative to it
-            // in Measure.
-            Index.Draw(callContext, main, dc);
+            // The index, if any, is drawn at this element's own origin; its offsets were set
+            // relative to it in Measure.
+            Index?.Draw(callContext, main, dc);
             base.Draw(callContext, location, dc);
         }
 
@@ -82,7 +81,7 @@ namespace Mathematics.MathEditor.Core
         {
             var c  = new MathRoot
                          {
-                             Index = Index.Copy(),
+                             Index = Index?.Copy(),
                              Radicand = Radicand.Copy()
                          };
             return c;
@@ -90,7 +89,7 @@ namespace Mathematics.MathEditor.Core
 
         public override CommandResult HandleMouseDown(Point point, HandleArguments arguments)
         {
-            var result = index.HandleMouseDown(point, arguments);
+            var result = index == null ? CommandResult.False : index.HandleMouseDown(point, arguments);
             if (result.Handled)
             {
                 return result;
@@ -120,7 +119,7 @@ namespace Mathematics.MathEditor.Core
             {
                 if (command == MathEditorCommands.NavigateLeft)
                 {
-                    if (arguments.End.CaretLocation == CaretLocations.Before)
+                    if (arguments.End.CaretLocation == CaretLocations.Before && Index != null)
                     {
                         arguments.Selection.SetSelection(Index, CaretLocations.After);
                         return new CommandResult(true);
@@ -145,7 +144,8 @@ namespace Mathematics.MathEditor.Core
                     if (arguments.End.CaretLocation == CaretLocations.After)
                     {
                         // Entering the root from outside: from the right, the caret lands at the
-                        // end of the radicand; from the left, at the start of the index.
+                        // end of the radicand; from the left, at the start of the index (of the
+                        // radicand when there is no index).
                         arguments.SetSelection(Radicand, CaretLocations.After);
                         return new CommandResult(true);
                     }
@@ -154,7 +154,7 @@ namespace Mathematics.MathEditor.Core
                 {
                     if (arguments.End.CaretLocation == CaretLocations.Before)
                     {
-                        arguments.SetSelection(index, CaretLocations.Before);
+                        arguments.SetSelection(index ?? Radicand, CaretLocations.Before);
                         return new CommandResult(true);
                     }
                 }
@@ -175,7 +175,7 @@ namespace Mathematics.MathEditor.Core
         private bool handleCommandInSubtree(Func<IMathTreeElement, CommandResult> func, HandleArguments arguments, out CommandResult commandResult)
         {
             commandResult = null;
-            var result = func(Index);
+            var result = Index == null ? CommandResult.False : func(Index);
             if (result.Handled)
             {
                 var edit = result as EditCommandResult;
@@ -283,12 +283,12 @@ namespace Mathematics.MathEditor.Core
         }
 
         /// <summary>
-        /// Unlike GetElements, this does not check Index or Radicand for null.
+        /// As in GetElements, a missing index is skipped; the radicand is not checked for null.
         /// </summary>
         protected override void DeepWalkDown(Action<IMathTreeElement> visitor)
         {
             Radicand.DeepWalk(visitor);
-            Index.DeepWalk(visitor);
+            Index?.DeepWalk(visitor);
         }
     }
 }

@@ -470,7 +470,7 @@ namespace Mathematics.MathEditor.Core
                         return InsertElements(arguments, true, operation);
                     }
                 }
-                else if (command == MathEditorCommands.InsertSystemAnd)
+                else if (command == MathEditorCommands.InsertSystemAnd && !IsReadOnly)
                 {
                     var systemAnd = new SystemAnd();
                     systemAnd.Elements.Add(this);
@@ -608,7 +608,7 @@ namespace Mathematics.MathEditor.Core
                 if (arguments.End.CaretLocation == CaretLocations.After && !MathEditorCommandTool.IsNavigationCommand(command))
                 {
                     var rightElement = GetRightElement();
-                    if (rightElement != null && !arguments.SelectionTracking.ContainsEndInHistory(new SelectionPoint(rightElement, CaretLocations.After)))
+                    if (rightElement != null && !arguments.SelectionTracking.ContainsEndInHistory(new SelectionPoint(rightElement, CaretLocations.Before)))
                     {
                         // redirect the command to the right element
                         arguments.SetSelection(rightElement, CaretLocations.Before);

@@ -84,7 +84,7 @@ namespace Mathematics.MathEditor.Core
 
     /// <summary>
     /// Copies elements before the given one back to the previous operation of the given type. The
-    /// loop walks backwards, so the copies come out in reverse order.
+    /// loop walks backwards and puts each copy first, so the copies keep the row's order.
     /// </summary>
     public static IMathTreeElement CopyElementBefore(IMathTreeElement mathTree, IMathTreeElement element, OperationTypes splitByOperation)
     {
@@ -109,7 +109,7 @@ namespace Mathematics.MathEditor.Core
         Operation operation = element1 as Operation;
         if (operation != null && operation.OperationType == splitByOperation)
           break;
-        row1.Elements.Add(element1.Copy());
+        row1.Elements.Insert(0, element1.Copy());
       }
       if (row1.Elements.Count == 0)
         return (IMathTreeElement) null;

@@ -100,9 +100,9 @@ namespace Mathematics.MathEditor.Core
 
 	    public override IMathTreeElement Copy()
 		{
-			// Only the type is copied; CustomOperation and any style set by hand are not carried
-			// over to the copy.
-			return new Operation(OperationType);
+			// The type and CustomOperation are copied; any style set by hand is not carried over to
+			// the copy.
+			return new Operation(OperationType) { CustomOperation = CustomOperation };
 		}
 
 		public override CommandResult HandleCommand(MathEditorCommands command, HandleArguments arguments)
@@ -142,7 +142,7 @@ namespace Mathematics.MathEditor.Core
 				return false;
 
 			// The cast holds only if base.Compare has already rejected elements of another type.
-			if (((Operation)element).OperationType != OperationType)
+			if (((Operation)element).OperationType != OperationType || ((Operation)element).CustomOperation != CustomOperation)
 				return false;
 
 			return true;

@@ -79,13 +79,14 @@ namespace Mathematics.MathEditor.Core
         else
         {
           string str = mathTreeElement2.Value;
-          // Each character is measured alone, italic where Leaf.IsItalic says so, so kerning
-          // between characters is ignored. Index must not exceed the text length.
+          // Each character is measured alone, italic where Leaf.IsItalic says so and it is no
+          // decimal separator, so kerning between characters is ignored. Index must not exceed
+          // the text length.
           for (int index = 0; index < this.Index; ++index)
           {
             char ch = str[index];
             FontStyle fontStyle = mathTreeElement2.FontStyle;
-            if (Leaf.IsItalic(ch))
+            if (!Leaf.IsDecimalSeparator(ch) && Leaf.IsItalic(ch))
               fontStyle = FontStyle.Italic;
             xoffset += (double) mathTreeElement2.GetWidth(Convert.ToString(ch), fontStyle);
           }

@@ -43,8 +43,9 @@ public class SelectionTracking : IDisposable
 
   private void selection_Changed(object sender, EventArgs e)
   {
-    // End is added even when it is null, and the history is never trimmed.
-    this.selectionEndHistory.Add(this.selection.End);
+    // A null End is not added, and the history is never trimmed.
+    if (this.selection.End != null)
+      this.selectionEndHistory.Add(this.selection.End);
   }
 }
 }

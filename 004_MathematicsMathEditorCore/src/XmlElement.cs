@@ -10,7 +10,8 @@ namespace Mathematics.MathEditor.Core
 
         /// <summary>
         /// Hand-written parser for a minimal XML subset: no attributes, declarations, comments or
-        /// entity decoding; "/" outside a tag is dropped, and text is kept verbatim.
+        /// entity decoding; "/" outside a tag is dropped, and text is kept verbatim unless it is
+        /// whitespace alone, such as indentation.
         /// </summary>
         public static IXmlElement Parse(string content)
         {
@@ -55,11 +56,11 @@ namespace Mathematics.MathEditor.Core
 
                     isElementNextName = true;
 
-                    // Text is assigned to the last opened element when the next tag starts, so
+                    // Text is assigned to the innermost open element when the next tag starts, so
                     // "<a>1</a>" gives a the value "1".
-                    if (newElement != null && nextValue != null)
+                    if (unclosedElements.Any() && !string.IsNullOrWhiteSpace(nextValue))
                     {
-                        newElement.Value = nextValue;
+                        unclosedElements.Peek().Value = nextValue;
                     }
 
                     nextValue = null;
@@ -98,9 +99,9 @@ namespace Mathematics.MathEditor.Core
                     {
                         // The closing name must match the innermost open element, so
                         // "<a><b></a></b>" is rejected.
-                        var closedElement = unclosedElements.Pop();
+                        var closedElement = unclosedElements.Any() ? unclosedElements.Pop() : null;
 
-                        if (closedElement.Name != nextName)
+                        if (closedElement == null || closedElement.Name != nextName)
                         {
                             throw new ArgumentException("Invalid XML.");
                         }
@@ -136,9 +137,8 @@ namespace Mathematics.MathEditor.Core
                 }
             }
 
-            // This check runs only on the root's name; a document with no tag at all would leave
-            // mainElement null here.
-            if (string.IsNullOrEmpty(mainElement.Name))
+            // Any element still open at the end was never closed.
+            if (unclosedElements.Any())
             {
                 throw new ArgumentException("Invalid XML. All XML elements must have a closing tag.");
             }

@@ -107,6 +107,90 @@ namespace MathPad.Tests.Core
             Assert.Equal(afterFirst, changed);
         }
 
+        [Fact]
+        public void ARootWithoutAnIndexIsFilledDrawnCopiedClickedAndEdited()
+        {
+            var root = new MathRoot(new Leaf("4"));
+            _tree = root;
+            Assert.True(root.IsFilled);
+            Assert.Equal("<mroot><mn>4</mn><mi></mi></mroot>", root.Copy().SaveMathML().ToString());
+            root.Measure(new CallContext(null));
+            var drawing = new TextDrawingContext();
+            root.Draw(new CallContext(null), new Point(0, 0), drawing);
+            Assert.Equal(new[] { "4" }, drawing.Texts);
+
+            var radicand = root.Radicand.GetAbsolutePosition();
+            Assert.True(root.HandleMouseDown(new Point(radicand.X + 1, radicand.Y + 1), new HandleArguments(new SelectionTracking(_selection))).Handled);
+            Assert.Same(root.Radicand, _selection.End.MathTreeElement);
+            _selection.SetSelection(root.Radicand, CaretLocations.After);
+            Type("9");
+            Assert.Equal("<mroot><mn>49</mn><mi></mi></mroot>", _tree.SaveMathML().ToString());
+        }
+
+        [Fact]
+        public void NavigatingLeftFromBeforeAFractionLeavesIt()
+        {
+            Type("1", MathEditorCommands.InsertDivision, "2");
+            _selection.SetSelection(_tree, CaretLocations.Before);
+            Type(MathEditorCommands.NavigateLeft);
+            Assert.Same(_tree, _selection.End.MathTreeElement);
+            _selection.SetSelection(_tree, CaretLocations.After);
+            Type(MathEditorCommands.NavigateLeft);
+            Assert.Same(((Fraction)_tree).Denominator, _selection.End.MathTreeElement);
+        }
+
+        [Fact]
+        public void InsertSystemAndLeavesAReadOnlyElementAlone()
+        {
+            _tree = new Leaf("1") { IsReadOnly = true };
+            _selection.SetSelection(_tree, CaretLocations.After);
+            Type(MathEditorCommands.InsertSystemAnd);
+            Assert.IsType<Leaf>(_tree);
+        }
+
+        [Fact]
+        public void CopyingTheElementsBeforeAnOperationKeepsTheirOrder()
+        {
+            var row = (Row)new MathMLParser().Parse("<mrow><mi>a</mi><mo>=</mo><mi>x</mi><mo>+</mo><mn>2</mn><mo>=</mo><mi>b</mi></mrow>");
+            Assert.Equal("<mrow><mi>x</mi><mo>+</mo><mn>2</mn></mrow>", MathTreeTools.CopyElementBefore(row, row.Elements[5], OperationTypes.Equality).SaveMathML().ToString());
+        }
+
+        [Fact]
+        public void ACopyKeepsAnOperatorOfNoKnownType()
+        {
+            const string mathMl = "<mrow><mi>A</mi><mo>∪</mo><mi>B</mi></mrow>";
+            Assert.Equal(mathMl, new MathMLParser().Parse(mathMl).Copy().SaveMathML().ToString());
+        }
+
+        [Fact]
+        public void MovingTheStartOfAFreshSelectionLeavesTheHistoryReadable()
+        {
+            var selection = new Selection();
+            using (var tracking = new SelectionTracking(selection))
+            {
+                selection.MoveStart(_tree, CaretLocations.Before);
+                Assert.False(tracking.ContainsEndInHistory(new SelectionPoint(_tree, CaretLocations.After)));
+            }
+        }
+
+        [Fact]
+        public void IndentedMathMLReadsAsItsElements()
+        {
+            const string indented = "<mrow>\n  <mn>1</mn>\n  <mo>+</mo>\n  <mn>2</mn>\n</mrow>";
+            const string compact = "<mrow><mn>1</mn><mo>+</mo><mn>2</mn></mrow>";
+            Assert.Equal(compact, new MathMLParser().Parse(indented).SaveMathML().ToString());
+            Assert.Equal(compact, XmlElement.Parse(indented).ToString());
+        }
+
+        private class TextDrawingContext : IDrawingContext
+        {
+            public readonly List<string> Texts = new List<string>();
+            public void DrawArc(Brush brush, Pen pen, Point start, Point end, Size elementSize, SweepDirection direction) { }
+            public Size DrawText(string text, Point point, FontFamily fontFamily, FontStyle fontStyle, double fontSize, Brush brush) { Texts.Add(text); return new Size(0, 0); }
+            public void DrawLine(Pen pen, Point point0, Point point1) { }
+            public void DrawRectangle(Brush brush, Pen pen, Rect rect) { }
+        }
+
         private class FixedMeasuringContext : IMeasuringContext
         {
             public TextSize GetTextSize(string text, FontFamily fontFamily, FontStyle fontStyle, double fontSize)
