@@ -158,11 +158,14 @@ namespace DaldeNex.MathPad.Droid
                     return isLoggedIn;
                 });
                 
-                // If the activity is finishing, it stops here without hiding the dialog or saving
-                // credentials.
+                // If the activity is finishing, it dismisses the dialog and stops here without
+                // saving credentials.
                 if(IsFinishing)
+                {
+                    dialog.Dismiss();
                     return;
-                dialog.Hide();
+                }
+                dialog.Dismiss();
 
                 if (loggedIn)
                 {

@@ -387,7 +387,9 @@ namespace DaldeNex.MathPad.Droid
             // The cached view is discarded together with the message, so re-adding that same
             // message object builds a new view; an ad in it is destroyed.
             if (_views.TryGetValue(message, out var view))
+            {
                 view.FindViewById<AdView>(Resource.Id.adView)?.Destroy();
+            }
             _views.Remove(message);
             return _itemsSource.Remove(message);
         }
@@ -395,7 +397,9 @@ namespace DaldeNex.MathPad.Droid
         public void RemoveAll()
         {
             foreach (var view in _views.Values)
+            {
                 view.FindViewById<AdView>(Resource.Id.adView)?.Destroy();
+            }
             _views.Clear();
             _itemsSource.Clear();
         }
