@@ -38,6 +38,24 @@ namespace MathPad.Tests.Device
         }
 
         [Fact]
+        public void ChatFormulaTapped_AfterOldProblemsAreTrimmed_CopiesThatFormula()
+        {
+            using (var phone = _phones.StartPastTour())
+            {
+                // Ten more problems, 1 + 1 to 10 + 1; the eleventh on the chat trims the tour's problem and the greeting.
+                for (var digit = 8; digit <= 16; digit++)
+                {
+                    Send(phone, "key " + digit, "key 157", "key 8", "key 66");
+                }
+                Send(phone, "key 8", "key 7", "key 157", "key 8", "key 66");
+
+                // Formulas: two a problem, so 16 is the own formula of the ninth one, 9 + 1, shown before the trim.
+                Assert.Contains("main_input_math_editor MathEditorLayout\n    MathEditorView drew: 9 + 1\n",
+                    phone.Send("touch layoutMathMessage:16 5 5"));
+            }
+        }
+
+        [Fact]
         public void Enter_OnAnInvalidFormula_ShowsItsMessage_AndKeepsIt()
         {
             using (var phone = _phones.StartPastTour())

@@ -531,11 +531,12 @@ namespace Android.Views
 			return e.Action == KeyEventActions.Down ? OnKeyDown(e.KeyCode, e) : OnKeyUp(e.KeyCode, e);
 		}
 
+		/// <summary>As Android: a clickable view (a Click handler makes it one) takes the press, and the release clicks it.</summary>
 		public virtual bool OnTouchEvent(MotionEvent e)
 		{
-			if (Clickable && Enabled && e.Action == MotionEventActions.Up)
+			if ((Clickable || Click != null) && Enabled)
 			{
-				return PerformClick();
+				return e.Action != MotionEventActions.Up || PerformClick();
 			}
 			return false;
 		}
