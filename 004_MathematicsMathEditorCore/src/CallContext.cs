@@ -16,7 +16,7 @@ namespace Mathematics.MathEditor.Core
     public CallContext(IMathTreeBuilderListener mathTreeBuilderListener, double maxWidth, Func<double, double?> getParenthesisWidth)
       : this(mathTreeBuilderListener)
     {
-      this.MaxWidth = new double?(maxWidth);
+      this.MaxWidth = maxWidth;
       this.GetParenthesisWidth = getParenthesisWidth;
     }
 

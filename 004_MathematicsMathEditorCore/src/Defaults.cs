@@ -6,7 +6,7 @@ namespace Mathematics.MathEditor.Core
     /// <summary>
     /// Null means no background is painted.
     /// </summary>
-    public static readonly Brush Background = (Brush) null;
+    public static readonly Brush Background = null;
     public static readonly Brush HightlightEmptyLeafBrush = Brush.Orange;
     public static readonly Brush HightlightInvalidBracketBrush = Brush.Red;
     public static readonly Brush HightlightInvalidOperationBrush = Brush.Red;
@@ -25,7 +25,7 @@ namespace Mathematics.MathEditor.Core
     {
       get
       {
-        return Defaults.FontSize - (double) Init.IndexFontSizeDifference;
+        return Defaults.FontSize - Init.IndexFontSizeDifference;
       }
     }
 

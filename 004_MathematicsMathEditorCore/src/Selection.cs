@@ -43,7 +43,7 @@ namespace Mathematics.MathEditor.Core
         if (this._end == null)
           return false;
         // A Start equal to End in element, location and index counts as no range.
-        return !this._start.IsIdenticalTo((SelectionPoint) this._end);
+        return !this._start.IsIdenticalTo(this._end);
       }
     }
 
@@ -52,14 +52,14 @@ namespace Mathematics.MathEditor.Core
     /// </summary>
     public void SetSelection(IMathTreeElement element, CaretLocations caretLocation)
     {
-      this._start = (SelectionPoint) null;
+      this._start = null;
       this._end = new SelectionPoint(element, caretLocation);
       this.RaiseChanged();
     }
 
     public void SetSelection(IMathTreeElement element, int index)
     {
-      this._start = (SelectionPoint) null;
+      this._start = null;
       this._end = new SelectionPoint(element, index);
       this.RaiseChanged();
     }
@@ -112,7 +112,7 @@ namespace Mathematics.MathEditor.Core
       EventHandler changed = this.Changed;
       if (changed == null)
         return;
-      changed((object) this, EventArgs.Empty);
+      changed(this, EventArgs.Empty);
     }
   }
 }

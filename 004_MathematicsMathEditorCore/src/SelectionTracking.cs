@@ -33,7 +33,7 @@ public class SelectionTracking : IDisposable
   /// </summary>
   public bool ContainsEndInHistory(SelectionPoint end)
   {
-    return this.selectionEndHistory.Any<SelectionPoint>((Func<SelectionPoint, bool>) (e => e.IsIdenticalTo(end)));
+    return this.selectionEndHistory.Any(e => e.IsIdenticalTo(end));
   }
 
   public void Dispose()
