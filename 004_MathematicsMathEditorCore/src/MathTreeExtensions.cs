@@ -14,14 +14,14 @@ namespace Mathematics.MathEditor.Core
         return false;
       if (element.Parent == null)
         return false;
-      Power parent1 = element.Parent as Power;
-      if (parent1 != null && (object) parent1.Index == (object) element)
+      Power power = element.Parent as Power;
+      if (power != null && power.Index == element)
         return true;
-      Subscript parent2 = element.Parent as Subscript;
-      if (parent2 != null && (object) parent2.Index == (object) element)
+      Subscript subscript = element.Parent as Subscript;
+      if (subscript != null && subscript.Index == element)
         return true;
-      MathRoot parent3 = element.Parent as MathRoot;
-      return parent3 != null && (object) parent3.Index == (object) element;
+      MathRoot mathRoot = element.Parent as MathRoot;
+      return mathRoot != null && mathRoot.Index == element;
     }
 
     /// <summary>
@@ -30,12 +30,12 @@ namespace Mathematics.MathEditor.Core
     /// </summary>
     public static bool IsInIndex(this IMathTreeElement element, out IMathTreeElement index)
     {
-      index = (IMathTreeElement) null;
-      for (IMathTreeElement element1 = element; element1 != null; element1 = element1.Parent)
+      index = null;
+      for (IMathTreeElement current = element; current != null; current = current.Parent)
       {
-        if (IsIndex(element1))
+        if (IsIndex(current))
         {
-          index = element1;
+          index = current;
           return true;
         }
       }

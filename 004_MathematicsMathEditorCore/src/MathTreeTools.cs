@@ -18,29 +18,29 @@ namespace Mathematics.MathEditor.Core
     {
       Row row = mathTree as Row;
       if (row == null)
-        return (IMathTreeElement) null;
-      IMathTreeElement element = (IMathTreeElement) Enumerable.LastOrDefault<IMathTreeElement>(row.Elements, (Func<IMathTreeElement, bool>) (e =>
+        return null;
+      IMathTreeElement element = row.Elements.LastOrDefault(e =>
       {
         if (e.GetType() == typeof (Operation))
           return ((Operation) e).OperationType == splitByOperation;
         return false;
-      }));
+      });
       if (element == null)
-        return (IMathTreeElement) null;
-      int index1 = row.Elements.IndexOf(element);
-      if (index1 == row.Elements.Count - 1)
-        return (IMathTreeElement) null;
+        return null;
+      int splitIndex = row.Elements.IndexOf(element);
+      if (splitIndex == row.Elements.Count - 1)
+        return null;
       // Count - index + 1 is at least 2 here, so this branch is never taken.
-      if (row.Elements.Count - index1 + 1 == 1)
-        return row.Elements[index1 + 1].Copy();
-      Row row1 = new Row();
-      for (int index2 = index1 + 1; index2 < row.Elements.Count; ++index2)
-        row1.Elements.Add(row.Elements[index2].Copy());
-      if (row1.Elements.Count == 0)
-        return (IMathTreeElement) null;
-      if (row1.Elements.Count == 1)
-        return row1.Elements[0];
-      return (IMathTreeElement) row1;
+      if (row.Elements.Count - splitIndex + 1 == 1)
+        return row.Elements[splitIndex + 1].Copy();
+      Row result = new Row();
+      for (int index = splitIndex + 1; index < row.Elements.Count; ++index)
+        result.Elements.Add(row.Elements[index].Copy());
+      if (result.Elements.Count == 0)
+        return null;
+      if (result.Elements.Count == 1)
+        return result.Elements[0];
+      return result;
     }
 
     /// <summary>
@@ -51,35 +51,35 @@ namespace Mathematics.MathEditor.Core
     {
       Row row = mathTree as Row;
       if (row == null)
-        return (IMathTreeElement) null;
-      int index1 = row.Elements.IndexOf(element);
-      if (index1 < 0)
-        return (IMathTreeElement) null;
-      if (index1 == row.Elements.Count - 1)
-        return (IMathTreeElement) null;
+        return null;
+      int elementIndex = row.Elements.IndexOf(element);
+      if (elementIndex < 0)
+        return null;
+      if (elementIndex == row.Elements.Count - 1)
+        return null;
       // Same arithmetic as above; never true.
-      if (row.Elements.Count - index1 + 1 == 1)
+      if (row.Elements.Count - elementIndex + 1 == 1)
       {
-        IMathTreeElement element1 = row.Elements[index1 + 1];
-        Operation operation = element1 as Operation;
+        IMathTreeElement next = row.Elements[elementIndex + 1];
+        Operation operation = next as Operation;
         if (operation != null && operation.OperationType == splitByOperation)
-          return (IMathTreeElement) null;
-        return element1.Copy();
+          return null;
+        return next.Copy();
       }
-      Row row1 = new Row();
-      for (int index2 = index1 + 1; index2 < row.Elements.Count; ++index2)
+      Row result = new Row();
+      for (int index = elementIndex + 1; index < row.Elements.Count; ++index)
       {
-        IMathTreeElement element1 = row.Elements[index2];
-        Operation operation = element1 as Operation;
+        IMathTreeElement current = row.Elements[index];
+        Operation operation = current as Operation;
         if (operation != null && operation.OperationType == splitByOperation)
           break;
-        row1.Elements.Add(element1.Copy());
+        result.Elements.Add(current.Copy());
       }
-      if (row1.Elements.Count == 0)
-        return (IMathTreeElement) null;
-      if (row1.Elements.Count == 1)
-        return row1.Elements[0];
-      return (IMathTreeElement) row1;
+      if (result.Elements.Count == 0)
+        return null;
+      if (result.Elements.Count == 1)
+        return result.Elements[0];
+      return result;
     }
 
     /// <summary>
@@ -90,32 +90,32 @@ namespace Mathematics.MathEditor.Core
     {
       Row row = mathTree as Row;
       if (row == null)
-        return (IMathTreeElement) null;
-      int index1 = row.Elements.IndexOf(element);
-      if (index1 <= 0)
-        return (IMathTreeElement) null;
-      if (index1 == 1)
+        return null;
+      int elementIndex = row.Elements.IndexOf(element);
+      if (elementIndex <= 0)
+        return null;
+      if (elementIndex == 1)
       {
-        IMathTreeElement element1 = row.Elements[index1 - 1];
-        Operation operation = element1 as Operation;
+        IMathTreeElement previous = row.Elements[elementIndex - 1];
+        Operation operation = previous as Operation;
         if (operation != null && operation.OperationType == splitByOperation)
-          return (IMathTreeElement) null;
-        return element1.Copy();
+          return null;
+        return previous.Copy();
       }
-      Row row1 = new Row();
-      for (int index2 = index1 - 1; index2 >= 0; --index2)
+      Row result = new Row();
+      for (int index = elementIndex - 1; index >= 0; --index)
       {
-        IMathTreeElement element1 = row.Elements[index2];
-        Operation operation = element1 as Operation;
+        IMathTreeElement current = row.Elements[index];
+        Operation operation = current as Operation;
         if (operation != null && operation.OperationType == splitByOperation)
           break;
-        row1.Elements.Insert(0, element1.Copy());
+        result.Elements.Insert(0, current.Copy());
       }
-      if (row1.Elements.Count == 0)
-        return (IMathTreeElement) null;
-      if (row1.Elements.Count == 1)
-        return row1.Elements[0];
-      return (IMathTreeElement) row1;
+      if (result.Elements.Count == 0)
+        return null;
+      if (result.Elements.Count == 1)
+        return result.Elements[0];
+      return result;
     }
 
     /// <summary>
@@ -130,16 +130,16 @@ namespace Mathematics.MathEditor.Core
         row = new Row();
         row.Elements.Add(mathTree);
       }
-      row.Elements.Add((IMathTreeElement) operation);
-      Row row1 = element as Row;
-      if (row1 != null)
+      row.Elements.Add(operation);
+      Row elementRow = element as Row;
+      if (elementRow != null)
       {
-        foreach (IMathTreeElement element1 in row1.Elements)
-          row.Elements.Add(element1);
+        foreach (IMathTreeElement child in elementRow.Elements)
+          row.Elements.Add(child);
       }
       else
         row.Elements.Add(element);
-      return (IMathTreeElement) row;
+      return row;
     }
 
     /// <summary>
@@ -160,10 +160,10 @@ namespace Mathematics.MathEditor.Core
       Row row = CopyLastElement(mathTree, OperationTypes.Equivalence) as Row;
       if (row != null && row.Elements.Count == 3)
       {
-        Leaf element1 = row.Elements[0] as Leaf;
+        Leaf variable = row.Elements[0] as Leaf;
         Operation operation = row.Elements[1] as Operation;
-        Leaf element2 = row.Elements[2] as Leaf;
-        if (element1 != null && operation != null && (operation.OperationType == OperationTypes.ElementOf && element2 != null) && element2.Value == "∅")
+        Leaf set = row.Elements[2] as Leaf;
+        if (variable != null && operation != null && (operation.OperationType == OperationTypes.ElementOf && set != null) && set.Value == "∅")
           return true;
       }
       return false;
@@ -177,10 +177,10 @@ namespace Mathematics.MathEditor.Core
       Row row = CopyLastElement(mathTree, OperationTypes.Equivalence) as Row;
       if (row != null && row.Elements.Count == 3)
       {
-        Leaf element1 = row.Elements[0] as Leaf;
+        Leaf variable = row.Elements[0] as Leaf;
         Operation operation = row.Elements[1] as Operation;
-        Leaf element2 = row.Elements[2] as Leaf;
-        if (element1 != null && operation != null && (operation.OperationType == OperationTypes.ElementOf && element2 != null) && element2.Value == "ℝ")
+        Leaf set = row.Elements[2] as Leaf;
+        if (variable != null && operation != null && (operation.OperationType == OperationTypes.ElementOf && set != null) && set.Value == "ℝ")
           return true;
       }
       return false;

@@ -10,14 +10,14 @@ namespace Mathematics.MathEditor.Core
     public SelectionPoint(IMathTreeElement mathTreeElement, CaretLocations caretLocation, int index)
     {
       this.MathTreeElement = mathTreeElement;
-      Leaf mathTreeElement1 = this.MathTreeElement as Leaf;
+      Leaf leaf = this.MathTreeElement as Leaf;
       // For a leaf the index wins over the given location: empty text gives Before, index 0 gives
       // Before, index equal to the length gives After, anything else Custom. For "abc", index 3
       // gives After.
-      if (mathTreeElement1 != null)
+      if (leaf != null)
       {
-        string str = mathTreeElement1.Value ?? "";
-        caretLocation = str.Length <= 0 ? CaretLocations.Before : (str.Length != index ? (index != 0 ? CaretLocations.Custom : CaretLocations.Before) : CaretLocations.After);
+        string text = leaf.Value ?? "";
+        caretLocation = text.Length <= 0 ? CaretLocations.Before : (text.Length != index ? (index != 0 ? CaretLocations.Custom : CaretLocations.Before) : CaretLocations.After);
       }
       this.CaretLocation = caretLocation;
       this.Index = index;
@@ -35,8 +35,8 @@ namespace Mathematics.MathEditor.Core
       IMathTreeElement mathTreeElement,
       CaretLocations caretLocation)
     {
-      Leaf mathTreeElement1 = mathTreeElement as Leaf;
-      return mathTreeElement1 != null && !string.IsNullOrEmpty(mathTreeElement1.Value) ? (caretLocation != CaretLocations.After ? 0 : mathTreeElement1.Value.Length) : 0;
+      Leaf leaf = mathTreeElement as Leaf;
+      return leaf != null && !string.IsNullOrEmpty(leaf.Value) ? (caretLocation != CaretLocations.After ? 0 : leaf.Value.Length) : 0;
     }
 
     public SelectionPoint(IMathTreeElement element, int index)
@@ -56,53 +56,53 @@ namespace Mathematics.MathEditor.Core
     /// </summary>
     public Rect GetCaretRect()
     {
-      IMathTreeElement mathTreeElement1 = this.MathTreeElement;
-      if (mathTreeElement1 == null)
+      IMathTreeElement element = this.MathTreeElement;
+      if (element == null)
         return Rect.Empty;
-      double xoffset = mathTreeElement1.XOffset;
-      double yoffset = mathTreeElement1.YOffset;
+      double xoffset = element.XOffset;
+      double yoffset = element.YOffset;
       for (IMathTreeElement parent = this.MathTreeElement.Parent; parent != null; parent = parent.Parent)
       {
         xoffset += parent.XOffset;
         yoffset += parent.YOffset;
       }
-      Leaf mathTreeElement2 = mathTreeElement1 as Leaf;
-      if (mathTreeElement2 != null)
+      Leaf leaf = element as Leaf;
+      if (leaf != null)
       {
-        if (mathTreeElement2.IsEmptyLeaf)
+        if (leaf.IsEmptyLeaf)
         {
           // An empty leaf centres the caret, except a root, editable leaf with a watermark, where
           // it stays at the left edge.
-          if (mathTreeElement2.Parent != null || mathTreeElement2.IsReadOnly || string.IsNullOrEmpty(mathTreeElement2.Watermark))
-            xoffset += mathTreeElement1.Size.Width / 2.0;
+          if (leaf.Parent != null || leaf.IsReadOnly || string.IsNullOrEmpty(leaf.Watermark))
+            xoffset += element.Size.Width / 2.0;
         }
         else
         {
-          string str = mathTreeElement2.Value;
+          string text = leaf.Value;
           // Each character is measured alone, italic where Leaf.IsItalic says so and it is no
           // decimal separator, so kerning between characters is ignored. Index must not exceed
           // the text length.
           for (int index = 0; index < this.Index; ++index)
           {
-            char ch = str[index];
-            FontStyle fontStyle = mathTreeElement2.FontStyle;
+            char ch = text[index];
+            FontStyle fontStyle = leaf.FontStyle;
             if (!Leaf.IsDecimalSeparator(ch) && Leaf.IsItalic(ch))
               fontStyle = FontStyle.Italic;
-            xoffset += (double) mathTreeElement2.GetWidth(Convert.ToString(ch), fontStyle);
+            xoffset += leaf.GetWidth(Convert.ToString(ch), fontStyle);
           }
         }
       }
       else if (this.CaretLocation == CaretLocations.After)
-        xoffset += mathTreeElement1.Size.Width;
-      return new Rect(xoffset, yoffset, 1.0, mathTreeElement1.Size.Height);
+        xoffset += element.Size.Width;
+      return new Rect(xoffset, yoffset, 1.0, element.Size.Height);
     }
 
     public bool IsEmptyLeaf
     {
       get
       {
-        Leaf mathTreeElement = this.MathTreeElement as Leaf;
-        return mathTreeElement != null && string.IsNullOrEmpty(mathTreeElement.Value);
+        Leaf leaf = this.MathTreeElement as Leaf;
+        return leaf != null && string.IsNullOrEmpty(leaf.Value);
       }
     }
 
