@@ -22,14 +22,14 @@ namespace Mathematics.MathEditor.Core
 
         public override void Measure(CallContext callContext)
         {
-            double height;
+            double baseline;
             // measure height from Row or Fenced we are in
             var row = Parent as Row;
-            IMathTreeElement size = null;
+            IMathTreeElement contentElement = null;
             if (row != null)
             {
                 // Scans right from this parenthesis and takes the first element that is not itself
-                // a parenthesis, so "((x" sizes both openers from x. If nothing follows, size
+                // a parenthesis, so "((x" sizes both openers from x. If nothing follows, the element
                 // stays null and the height of a "(" glyph is used instead.
                 for (var i = row.Elements.IndexOf(this) + 1; i < row.Elements.Count; ++i)
                 {
@@ -38,7 +38,7 @@ namespace Mathematics.MathEditor.Core
                     {
                         continue;
                     }
-                    size = element;
+                    contentElement = element;
                     break;
                 }
             }
@@ -47,26 +47,26 @@ namespace Mathematics.MathEditor.Core
             // precedence over any size found in a Row.
             if (fenced != null)
             {
-                size = fenced;
+                contentElement = fenced;
 
             }
 
-            Size sizeToConsider = (size != null) ? size.Size : GetStringSize("(", FontStyle.Normal, out height);
+            Size sizeToConsider = (contentElement != null) ? contentElement.Size : GetStringSize("(", FontStyle.Normal, out baseline);
             // The callback may be absent or may return null; in either case the width falls back
             // to 4.
             var width = (callContext.GetParenthesisWidth == null) ? null : callContext.GetParenthesisWidth(sizeToConsider.Height);
             if (width == null)
             {
-                width = 4;
+                width = Defaults.ParenthesisWidth;
             }
             // Height is the content height plus the vertical margins, which are 0 here, so with
             // the default margins a content height of 20 and width 4 give a size of 8 by 20.
             Size = new Size(width.Value + Margin.Left + Margin.Right, sizeToConsider.Height + Margin.Bottom + Margin.Top);
-            if (size != null)
+            if (contentElement != null)
             {
                 // The middle line is aligned with the sized element so the parenthesis centres on
                 // its content; the glyph fallback uses half the height instead.
-                MiddleLine = size.MiddleLine + Margin.Top;
+                MiddleLine = contentElement.MiddleLine + Margin.Top;
             }
             else
             {
@@ -94,8 +94,7 @@ namespace Mathematics.MathEditor.Core
 
         public override IMathTreeElement Copy()
         {
-            var c = new LeftParenthesis();
-            return c;
+            return new LeftParenthesis();
         }
 
         public override List<IMathTreeElement> GetElements()

@@ -65,8 +65,8 @@ namespace Mathematics.MathEditor.Core
 			ApplyDefaultStyle();
 
 			string s = ToString();
-			double originalSizeHeight;
-			var size = GetStringSize(s, FontStyle.Normal, out originalSizeHeight);
+			double baseline;
+			var size = GetStringSize(s, FontStyle.Normal, out baseline);
 			// The bare text size is kept so Draw can centre the text when a parent later widens or
 			// heightens this element past its measured size.
 			_originalSize = size;

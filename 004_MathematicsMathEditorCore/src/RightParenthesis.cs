@@ -79,19 +79,19 @@ namespace Mathematics.MathEditor.Core
 			if (fenced != null)
 				contentElement = fenced;
 
-            double originalSizeHeight;
+            double baseline;
 		    Size parenthesisSize = contentElement != null 
                 ? contentElement.Size 
-                : GetStringSize("(", FontStyle.Normal, out originalSizeHeight);
+                : GetStringSize("(", FontStyle.Normal, out baseline);
 		    // The width can come from a callback that uses the height; otherwise it defaults to 4.
 		    // Example: 4 + 3 + 1 = 8.
-		    double? parentWidth = callContext.GetParenthesisWidth != null
+		    double? parenthesisWidth = callContext.GetParenthesisWidth != null
 		                              ? callContext.GetParenthesisWidth(parenthesisSize.Height)
 		                              : null;
 			// Never shorter than the matching left bracket, so a pair keeps the larger height.
 			Size = new Size
 			{
-                Width = (parentWidth ?? 4.0) + Margin.Left + Margin.Right,
+                Width = (parenthesisWidth ?? Defaults.ParenthesisWidth) + Margin.Left + Margin.Right,
 				Height = Math.Max(parenthesisSize.Height + Margin.Bottom + Margin.Top, 
                     leftParenthesis != null ? leftParenthesis.Size.Height : 0.0)
 			};
