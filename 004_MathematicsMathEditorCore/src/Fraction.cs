@@ -102,8 +102,8 @@ namespace Mathematics.MathEditor.Core
         {
             Numerator.Measure(callContext);
             Denominator.Measure(callContext);
-            var min = Math.Max(Numerator.Size.Width, Denominator.Size.Width);
-            separator.Size = new Size(min, 1);
+            var separatorWidth = Math.Max(Numerator.Size.Width, Denominator.Size.Width);
+            separator.Size = new Size(separatorWidth, 1);
             separator.Measure(callContext);
             Numerator.YOffset = 0;
             separator.YOffset = numerator.Size.Height;
@@ -135,11 +135,11 @@ namespace Mathematics.MathEditor.Core
 
         public override void Draw(CallContext callContext, Point location, IDrawingContext dc)
         {
-            var tmp = new Point(location.X, location.Y);
-            tmp.Offset(XOffset, YOffset);
-            Numerator.Draw(callContext, tmp, dc);
-            separator.Draw(callContext, tmp, dc);
-            Denominator.Draw(callContext, tmp, dc);
+            var position = new Point(location.X, location.Y);
+            position.Offset(XOffset, YOffset);
+            Numerator.Draw(callContext, position, dc);
+            separator.Draw(callContext, position, dc);
+            Denominator.Draw(callContext, position, dc);
         }
 
         public override IMathTreeElement Copy()
@@ -375,16 +375,16 @@ namespace Mathematics.MathEditor.Core
             }
 
             // The same margin test is repeated for the denominator when it is the narrower part.
-            numeratorResult = denominator.HandleMouseDown(point, arguments);
-            if (numeratorResult.Handled == true)
-                return numeratorResult;
+            var denominatorResult = denominator.HandleMouseDown(point, arguments);
+            if (denominatorResult.Handled == true)
+                return denominatorResult;
             if (numerator.Size.Width > denominator.Size.Width)
             {
-                var numeratorStart = (numerator.Size.Width - denominator.Size.Width) / 2;
+                var denominatorStart = (numerator.Size.Width - denominator.Size.Width) / 2;
                 // Check on right.
                 var absolutePosition = denominator.GetAbsolutePosition();
                 var min = absolutePosition.X + denominator.Size.Width;
-                var max = absolutePosition.X + denominator.Size.Width + numeratorStart;
+                var max = absolutePosition.X + denominator.Size.Width + denominatorStart;
                 var top = absolutePosition.Y;
                 var bottom = absolutePosition.Y + denominator.Size.Height;
                 if (min < point.X && point.X < max && top < point.Y && point.Y < bottom)
@@ -394,7 +394,7 @@ namespace Mathematics.MathEditor.Core
                 }
 
                 // Check on left.
-                min = absolutePosition.X - numeratorStart;
+                min = absolutePosition.X - denominatorStart;
                 max = absolutePosition.X;
                 if (min < point.X && point.X < max && top < point.Y && point.Y < bottom)
                 {

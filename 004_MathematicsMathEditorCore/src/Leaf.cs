@@ -107,9 +107,9 @@ namespace Mathematics.MathEditor.Core
                 {
                     var split = splitted[i];
 
-                    double lineHeight;
+                    double baseline;
                     var size = GetStringSize(split.Chars,
-                        split.Italic ? FontStyle.Italic : FontStyle.Normal, out lineHeight);
+                        split.Italic ? FontStyle.Italic : FontStyle.Normal, out baseline);
 
                     width += size.Width;
                     if (height < size.Height)
@@ -124,20 +124,20 @@ namespace Mathematics.MathEditor.Core
 
         public override void Draw(CallContext callContext, Point location, IDrawingContext dc)
         {
-            var tmp = new Point(location.X, location.Y);
-            tmp.Offset(XOffset, YOffset);
+            var position = new Point(location.X, location.Y);
+            position.Offset(XOffset, YOffset);
             if (IsEmptyLeaf)
             {
                 if (Parent == null && !IsReadOnly && !string.IsNullOrEmpty(_watermark))
                 {
-                    var watermarkSize = dc.DrawText(_watermark, tmp, FontFamily, FontStyle.Italic, FontSize, Brush.Gray);
-                    tmp.Offset(watermarkSize.Width, 0);
+                    var watermarkSize = dc.DrawText(_watermark, position, FontFamily, FontStyle.Italic, FontSize, Brush.Gray);
+                    position.Offset(watermarkSize.Width, 0);
                     return;
                 }
 
                 var pen = new Pen(Foreground, 1);
                 pen.DashStyle = DashStyles.Dot;
-                dc.DrawRectangle(Background, pen, new Rect(tmp, Size));
+                dc.DrawRectangle(Background, pen, new Rect(position, Size));
             }
             else
             {
@@ -147,10 +147,10 @@ namespace Mathematics.MathEditor.Core
                 {
                     var chars = splitted[i];
 
-                    var size = dc.DrawText(chars.Chars, tmp, FontFamily,
+                    var size = dc.DrawText(chars.Chars, position, FontFamily,
                         chars.Italic ? FontStyle.Italic : FontStyle.Normal, FontSize, Foreground);
 
-                    tmp.Offset(size.Width, 0);
+                    position.Offset(size.Width, 0);
                 }
             }
         }
@@ -198,9 +198,9 @@ namespace Mathematics.MathEditor.Core
                     return new EditCommandResult(true, mathTreeElement, this);
                 }
 
-                var addingLeafText = splitLeaf(this, arguments.End.Index);
+                var rightLeaf = splitLeaf(this, arguments.End.Index);
                 arguments.SetSelection(mathTreeElement, CaretLocations.Before);
-                return new EditCommandResult(true, new Row(this, mathTreeElement, addingLeafText), this);
+                return new EditCommandResult(true, new Row(this, mathTreeElement, rightLeaf), this);
             }
 
             return CommandResult.False;
@@ -307,7 +307,7 @@ namespace Mathematics.MathEditor.Core
                     // this gives 12 over 34. The caret goes into the denominator unless the split
                     // was at the start.
                     var secondLeaf = splitLeaf(this, index);
-                    arguments.SetSelection((index > 0 ? (IMathTreeElement)secondLeaf : this), 0);
+                    arguments.SetSelection(index > 0 ? secondLeaf : this, 0);
                     return new EditCommandResult(true, new Fraction(this, secondLeaf), this);
                 }
                 else if (command == MathEditorCommands.InsertEmptyFraction)
@@ -322,23 +322,23 @@ namespace Mathematics.MathEditor.Core
                 else if (command == MathEditorCommands.InsertSum || command == MathEditorCommands.InsertDiff)
                 {
                     var secondLeaf = splitLeaf(this, index);
-                    arguments.SetSelection((index > 0 ? (IMathTreeElement)secondLeaf : this), 0);
+                    arguments.SetSelection(index > 0 ? secondLeaf : this, 0);
                     return new EditCommandResult(true, new Row(this, new Operation(command == MathEditorCommands.InsertDiff ? OperationTypes.Minus : OperationTypes.Plus), secondLeaf), this);
                 }
                 else if (command == MathEditorCommands.InsertPower || command == MathEditorCommands.InsertSquarePower)
                 {
-                    var p = command == MathEditorCommands.InsertSquarePower ? new Leaf("2") : new Leaf();
-                    IMathTreeElement insertedSubscript;
+                    var indexLeaf = command == MathEditorCommands.InsertSquarePower ? new Leaf("2") : new Leaf();
+                    IMathTreeElement insertedPower;
                     // AddIndex fails at index 0, because there is no base to its left. In that
                     // case the command falls through to the base handler.
-                    if (AddIndex(index, arguments, p, false, out insertedSubscript))
-                        return new EditCommandResult(true, insertedSubscript, this);
+                    if (AddIndex(index, arguments, indexLeaf, false, out insertedPower))
+                        return new EditCommandResult(true, insertedPower, this);
                 }
                 else if (command == MathEditorCommands.InsertSub)
                 {
-                    var subscript = new Leaf();
+                    var indexLeaf = new Leaf();
                     IMathTreeElement insertedSubscript;
-                    if (AddIndex(index, arguments, subscript, true, out insertedSubscript))
+                    if (AddIndex(index, arguments, indexLeaf, true, out insertedSubscript))
                         return new EditCommandResult(true, insertedSubscript, this);
                 }
                 else if (command == MathEditorCommands.OpenParenthesis
@@ -453,9 +453,8 @@ namespace Mathematics.MathEditor.Core
         {
             var text = leaf.Value ?? "";
 
-            var aIndex = index;
-            leaf.Value = text.Substring(0, aIndex);
-            return new Leaf(text.Substring(aIndex));
+            leaf.Value = text.Substring(0, index);
+            return new Leaf(text.Substring(index));
         }
 
         /// <summary>
@@ -474,7 +473,7 @@ namespace Mathematics.MathEditor.Core
 
             var fullText = Value ?? "";
 
-            var sub_value = "";
+            var baseText = "";
             var startAt = currentIndex - 1;
 
             bool separatorAdded = false;
@@ -483,34 +482,34 @@ namespace Mathematics.MathEditor.Core
                 var c = fullText[i];
                 if (char.IsNumber(c))
                 {
-                    sub_value = c.ToString() + sub_value;
+                    baseText = c.ToString() + baseText;
                     startAt = i;
                 }
                 else if (c == ',' || c == '.')
                 {
                     if (separatorAdded) break;
-                    sub_value = c.ToString() + sub_value;
+                    baseText = c.ToString() + baseText;
                     separatorAdded = true;
                     startAt = i;
                 }
                 else
                 {
-                    if (!string.IsNullOrEmpty(sub_value))
+                    if (!string.IsNullOrEmpty(baseText))
                         break;
                     else
                     {
-                        sub_value = c.ToString();
+                        baseText = c.ToString();
                         break;
                     }
                 }
             }
 
-            if (string.IsNullOrEmpty(sub_value))
+            if (string.IsNullOrEmpty(baseText))
                 return false;
 
             if (sub)
             {
-                var newSubscript = new Subscript(new Leaf(sub_value), index);
+                var newSubscript = new Subscript(new Leaf(baseText), index);
 
                 if (index.IsEmptyLeaf)
                     handleArguments.SetSelection(newSubscript.Index, CaretLocations.Inside);
@@ -521,7 +520,7 @@ namespace Mathematics.MathEditor.Core
             }
             else
             {
-                var powNr = new Power(new Leaf(sub_value), index);
+                var powNr = new Power(new Leaf(baseText), index);
 
                 if (index.IsEmptyLeaf)
                     handleArguments.SetSelection(powNr.Index, CaretLocations.Inside);
@@ -545,16 +544,16 @@ namespace Mathematics.MathEditor.Core
 
             if (leaf1 != null || leaf2 != null)
             {
-                var row_tmp = new Row();
+                var row = new Row();
                 if (leaf1 != null)
-                    row_tmp.Elements.Add(leaf1);
+                    row.Elements.Add(leaf1);
 
-                row_tmp.Elements.Add(mathTreeElement);
+                row.Elements.Add(mathTreeElement);
 
                 if (leaf2 != null)
-                    row_tmp.Elements.Add(leaf2);
+                    row.Elements.Add(leaf2);
 
-                mathTreeElement = row_tmp;
+                mathTreeElement = row;
             }
 
             return true;
@@ -650,7 +649,7 @@ namespace Mathematics.MathEditor.Core
 
         private List<Characters> splitSymbols(List<Characters> characters)
         {
-            var tmp = new List<Characters>();
+            var symbols = new List<Characters>();
 
             for (int i = 0; i < characters.Count; i++)
             {
@@ -674,21 +673,21 @@ namespace Mathematics.MathEditor.Core
 
                         if (curr.Any())
                         {
-                            tmp.Add(new Characters(c.Italic) { Chars = curr });
+                            symbols.Add(new Characters(c.Italic) { Chars = curr });
                             curr = "";
                         }
 
-                        tmp.Add(new Characters(c.Italic) { Chars = addLetter });
+                        symbols.Add(new Characters(c.Italic) { Chars = addLetter });
                     }
                     else
                         curr += Convert.ToString(symbol);
                 }
 
                 if (curr.Any())
-                    tmp.Add(new Characters(c.Italic) { Chars = curr });
+                    symbols.Add(new Characters(c.Italic) { Chars = curr });
             }
 
-            return tmp;
+            return symbols;
         }
 
         private bool KeepTogether(int currentIndex, string chars, out int keepSymbolsCount)

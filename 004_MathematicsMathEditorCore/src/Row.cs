@@ -182,9 +182,9 @@ namespace Mathematics.MathEditor.Core
             var x = 0d;
             var y = 0d;
 
-            var maxHeightOnLine = 0d;
+            var maxHeightBelowMiddleOnLine = 0d;
             var maxMiddleLineOnLine = 0d;
-            var lineCounter = new List<IMathTreeElement>();
+            var lineElements = new List<IMathTreeElement>();
 
             var lineFilled = false;
             // Parentheses are measured after all other children; the OrderBy is stable, so the
@@ -199,7 +199,7 @@ namespace Mathematics.MathEditor.Core
                 var child = this.Elements[ii];
                 // The first child on each line loses its left margin, so lines start flush at x =
                 // 0.
-                if (lineCounter.Count == 0)
+                if (lineElements.Count == 0)
                 {
                     if (child.Margin != null)
                     {
@@ -239,45 +239,45 @@ namespace Mathematics.MathEditor.Core
                 // Lines are aligned on the middle line: the line height is the tallest part above
                 // the middle plus the tallest part below it.
                 var heightBelowMiddle = child.Size.Height - child.MiddleLine;
-                if (heightBelowMiddle > maxHeightOnLine)
+                if (heightBelowMiddle > maxHeightBelowMiddleOnLine)
                 {
-                    maxHeightOnLine = heightBelowMiddle;
+                    maxHeightBelowMiddleOnLine = heightBelowMiddle;
                 }
 
-                lineCounter.Add(child);
-                var lastChild = this.Elements.LastOrDefault() == child;
+                lineElements.Add(child);
+                var isLastChild = this.Elements.LastOrDefault() == child;
 
-                if (trimMargin || lastChild)
+                if (trimMargin || isLastChild)
                 {
                     // For example, with a tallest top of 12 and a tallest bottom of 8, the line is
                     // 20 high, plus Init.LineIndent when another line follows.
-                    var newLineHeight = maxMiddleLineOnLine + maxHeightOnLine;
+                    var newLineHeight = maxMiddleLineOnLine + maxHeightBelowMiddleOnLine;
                     if (trimMargin)
                     {
                         newLineHeight += Init.LineIndent;
                     }
 
                     height += newLineHeight;
-                    var newWidth = lineCounter.Sum(e => e.Size.Width);
+                    var newWidth = lineElements.Sum(e => e.Size.Width);
                     if (newWidth > width)
                     {
                         width = newWidth;
                     }
 
-                    foreach (var thisline in lineCounter)
+                    foreach (var lineElement in lineElements)
                     {
                         // Each child is shifted down by the gap between its middle line and the
                         // line's middle line, so all middle lines share one y.
-                        thisline.YOffset = y + (maxMiddleLineOnLine - thisline.MiddleLine);
+                        lineElement.YOffset = y + (maxMiddleLineOnLine - lineElement.MiddleLine);
                     }
 
                     if (trimMargin)
                     {
                         x = 0;
                         maxMiddleLineOnLine = 0;
-                        maxHeightOnLine = 0;
+                        maxHeightBelowMiddleOnLine = 0;
                         y += newLineHeight;
-                        lineCounter.Clear();
+                        lineElements.Clear();
                         lineFilled = true;
                     }
                 }
