@@ -705,14 +705,12 @@ namespace Mathematics.MathEditor.Core
         internal static bool IsItalic(char symbol)
         {
             // Parentheses are treated as upright, like digits.
-            bool val = !char.IsNumber(symbol) && symbol != '(' && symbol != ')';
-            return val;
+            return !char.IsNumber(symbol) && symbol != '(' && symbol != ')';
         }
 
         internal static bool IsDecimalSeparator(char symbol)
         {
-            bool val = (symbol == ',' || symbol == '.');
-            return val;
+            return symbol == ',' || symbol == '.';
         }
 
         #endregion MathML

@@ -42,8 +42,7 @@ namespace Mathematics.MathEditor.Core
         }
         public override IMathTreeElement Copy()
         {
-            var c = new Line();
-            return c;
+            return new Line();
         }
 
         public override IXmlElement SaveMathML()

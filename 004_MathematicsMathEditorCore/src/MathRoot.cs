@@ -79,12 +79,11 @@ namespace Mathematics.MathEditor.Core
 
         public override IMathTreeElement Copy()
         {
-            var c  = new MathRoot
+            return new MathRoot
                          {
                              Index = Index?.Copy(),
                              Radicand = Radicand.Copy()
                          };
-            return c;
         }
 
         public override CommandResult HandleMouseDown(Point point, HandleArguments arguments)
@@ -243,25 +242,23 @@ namespace Mathematics.MathEditor.Core
             IXmlElement element;
             if (Radicand == null)
             {
-                var xmle = Leaf.EmptyLeafMathML;
-                element = xmle;
+                element = Leaf.EmptyLeafMathML;
             }
             else
             {
                 element = Radicand.SaveMathML();
             }
             xml.Add(element);
-            IXmlElement temp;
+            IXmlElement indexElement;
             if (Index == null)
             {
-                var xmle = Leaf.EmptyLeafMathML;
-                temp = xmle;
+                indexElement = Leaf.EmptyLeafMathML;
             }
             else
             {
-                temp = Index.SaveMathML();
+                indexElement = Index.SaveMathML();
             }
-            xml.Add(temp);
+            xml.Add(indexElement);
             return xml;
         }
         

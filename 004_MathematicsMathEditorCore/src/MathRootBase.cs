@@ -134,8 +134,7 @@ namespace Mathematics.MathEditor.Core
             
             if (Radicand == null)
             {
-                var xmle = Leaf.EmptyLeafMathML;
-                element = xmle;
+                element = Leaf.EmptyLeafMathML;
             }
             else
             {
