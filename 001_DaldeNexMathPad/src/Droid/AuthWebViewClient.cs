@@ -37,12 +37,12 @@ namespace DaldeNex.MathPad.Droid
             try
             {
                 var uri = new Uri(url);
-                var accessToken = UriHelper.DecodeQueryParameters(uri.Fragment);
-                if (accessToken.ContainsKey("access_token"))
+                var fragmentParameters = UriHelper.DecodeQueryParameters(uri.Fragment);
+                if (fragmentParameters.ContainsKey("access_token"))
                 {
                     // token_type must be present whenever access_token is; if it is missing the
                     // lookup throws and the fail path runs.
-                    Global.Api.SetToken(accessToken["access_token"], accessToken["token_type"]);
+                    Global.Api.SetToken(fragmentParameters["access_token"], fragmentParameters["token_type"]);
                     var user = Global.Api.GetUserInfo();
                     _successHandler(user);
                     // On success the base call is skipped and the progress indicator is left to

@@ -119,26 +119,26 @@ namespace DaldeNex.MathPad.Droid
             OnBeforeAddNewMessage();
             ClearChat();
 
-            ChatMessage mostlyAskedQuestionsMesssages;
+            ChatMessage introMessage;
             if (_firstSolverLunch)
             {
-                _mathChatAdapter.Add(mostlyAskedQuestionsMesssages = new ChatMessage(
+                _mathChatAdapter.Add(introMessage = new ChatMessage(
                     _context.GetString(Resource.String.ChatbotSolverLunchMessage), null, false,
                     ChatMessageTypes.Neutral));
                 _firstSolverLunch = false;
             }
             else
             {
-                _mathChatAdapter.Add(mostlyAskedQuestionsMesssages = new ChatMessage(
+                _mathChatAdapter.Add(introMessage = new ChatMessage(
                     _context.GetString(Resource.String.ChatbotSolverReLunchMessage), null, false,
                     ChatMessageTypes.Neutral));
             }
 
-            var examplesMesssages = new ChatMessage($"<a href=\"?\">{_context.GetString(Resource.String.TakeMeToExamples)}</a>", null, false, ChatMessageTypes.Neutral);
+            var examplesMessage = new ChatMessage($"<a href=\"?\">{_context.GetString(Resource.String.TakeMeToExamples)}</a>", null, false, ChatMessageTypes.Neutral);
             // Tapping either the intro message or the link both call OnTap with the examples
             // message.
-            mostlyAskedQuestionsMesssages.ActionHandler = examplesMesssages.ActionHandler += () => _listener.OnTap(examplesMesssages);
-            _mathChatAdapter.Add(examplesMesssages);
+            introMessage.ActionHandler = examplesMessage.ActionHandler += () => _listener.OnTap(examplesMessage);
+            _mathChatAdapter.Add(examplesMessage);
 
             _mathChatAdapter.NotifyDataSetChanged();
 
@@ -174,8 +174,7 @@ namespace DaldeNex.MathPad.Droid
             if(solverResult.Steps != null && solverResult.Steps.Any())
             {
                 SolutionStepDto[] solutionSteps = solverResult.Steps.ToArray();
-                MathEditor.Core.Row row = MathTree.StepsToMathTree(solutionSteps, MathTree.GetOperationType(solverResult));
-                mathTree = row;
+                mathTree = MathTree.StepsToMathTree(solutionSteps, MathTree.GetOperationType(solverResult));
             }
 
             var message = new ChatMessage(actionMessage, mathTree, false, ChatMessageTypes.Solution)
@@ -199,7 +198,7 @@ namespace DaldeNex.MathPad.Droid
             }
 
             // Expansion is offered only when the solver returned at least one alternative action.
-            if (solverResult.AlternativeActions == null == false && solverResult.AlternativeActions.Any())
+            if (solverResult.AlternativeActions != null && solverResult.AlternativeActions.Any())
             {
                 message.ActionHandler = () => _listener.OnExpand(message);
             }
@@ -475,17 +474,17 @@ namespace DaldeNex.MathPad.Droid
                 _handler?.PostDelayed(() =>
                 {
                     var messageWithoutDots = _busyChatMessage.Message.TrimEnd('.');
-                    var hasDots = _busyChatMessage.Message.Length - messageWithoutDots.Length;
+                    var dotCount = _busyChatMessage.Message.Length - messageWithoutDots.Length;
                     //NOTE: The purpose of Intern is that the objects are the same instead of being equal...
                     //      ...i.e. reference instead of value.
                     //https://docs.microsoft.com/en-us/dotnet/api/system.string.intern?redirectedfrom=MSDN&view=net-6.0#System_String_Intern_System_String_
-                    bool resetToOneDot = (hasDots == 3);
+                    bool resetToOneDot = (dotCount == 3);
                     if (resetToOneDot)
                         _busyChatMessage.Message = messageWithoutDots + string.Intern(".");
                     else
                         _busyChatMessage.Message += string.Intern(".");
                     _mathChatAdapter.UpdateBusyMessage(_busyChatMessage.Message);
-                    StartBusyAnnimation((hasDots == 2) ? _lastDotInterval : _normalInterval);
+                    StartBusyAnnimation((dotCount == 2) ? _lastDotInterval : _normalInterval);
                 },
                 interval);
             }

@@ -48,50 +48,50 @@ namespace DaldeNex.MathPad.Droid
 
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
-            var chatUser = _items[position];
-            if (_views.TryGetValue(chatUser, out var view))
+            var userChatInfo = _items[position];
+            if (_views.TryGetValue(userChatInfo, out var view))
             {
                 return view;
             }
 
             view = _context.LayoutInflater.Inflate(Resource.Layout.ChatUsersRowLayout, null);
 
-            var chatInfo = view.FindViewById<TextView>(Resource.Id.textView);
+            var headerTextView = view.FindViewById<TextView>(Resource.Id.textView);
             // A chat with no matching ChatDto keeps the layout's default header text.
-            var chatName = _userChats.FirstOrDefault(e => e.ChatId == chatUser.ChatId);
-            if (chatName != null)
+            var chat = _userChats.FirstOrDefault(e => e.ChatId == userChatInfo.ChatId);
+            if (chat != null)
             {
-                if (string.IsNullOrEmpty(chatName.Header) && chatName.PrivacyLevel == ChatPrivacyLevelsDto.Private)
+                if (string.IsNullOrEmpty(chat.Header) && chat.PrivacyLevel == ChatPrivacyLevelsDto.Private)
                 {
                     // Writes the localized name back into the ChatDto, so later lookups see a
                     // non-empty Header.
-                    chatName.Header = _context.GetString(Resource.String.PersonalChat);
+                    chat.Header = _context.GetString(Resource.String.PersonalChat);
                 }
 
-                chatInfo.Text = chatName.Header;
+                headerTextView.Text = chat.Header;
             }
 
             // GetDimension returns pixels while TextSize expects sp, so dividing by density
             // converts; for example 24 px at density 1.5 gives 16.
             var headerSize = _context.Resources.GetDimension(Resource.Dimension.AnswerTextSize) / _context.Resources.DisplayMetrics.Density;
-            chatInfo.TextSize = headerSize;
+            headerTextView.TextSize = headerSize;
 
             var messageInfo = view.FindViewById<TextView>(Resource.Id.tvMessasgeInfo);
             // Only the first entry of LastMessages is shown, and only when its body is non-empty.
-            if (chatUser.LastMessages != null && chatUser.LastMessages.Any() && !string.IsNullOrEmpty(chatUser.LastMessages.First().Body))
+            if (userChatInfo.LastMessages != null && userChatInfo.LastMessages.Any() && !string.IsNullOrEmpty(userChatInfo.LastMessages.First().Body))
             {
-                SetTextViewHtml(messageInfo, chatUser.LastMessages.First().Body);
+                SetTextViewHtml(messageInfo, userChatInfo.LastMessages.First().Body);
             }
 
-            if (chatUser.UnreadCount > 0)
+            if (userChatInfo.UnreadCount > 0)
             {
                 var numberOfUnreadMessage = view.FindViewById<TextView>(Resource.Id.tvCountOfChats);
                 // Shown as "+" and the count, for example "+3"; with zero unread the view keeps
                 // its layout text.
-                numberOfUnreadMessage.Text = "+" + chatUser.UnreadCount.ToString();
+                numberOfUnreadMessage.Text = "+" + userChatInfo.UnreadCount.ToString();
             }
 
-            _views[chatUser] = view;
+            _views[userChatInfo] = view;
 
             // The handler is attached once per cached view, so it is never added twice.
             view.Click += (sender, e) => 
@@ -100,7 +100,7 @@ namespace DaldeNex.MathPad.Droid
                 {
                     var chatIntent = new Intent(_context, typeof(ChatActivity));
                     // ChatActivity reads the chat from the "ChatId" extra.
-                    chatIntent.PutExtra("ChatId", chatUser.ChatId);
+                    chatIntent.PutExtra("ChatId", userChatInfo.ChatId);
                     _context.StartActivity(chatIntent);
                 }
                 catch (Exception ex)

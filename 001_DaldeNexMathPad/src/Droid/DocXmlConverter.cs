@@ -107,8 +107,7 @@ namespace DaldeNex.MathPad.Droid
             if (node.NodeType == XmlNodeType.Text)
             {
                 // Create label for text
-                var textView = GetTextView(((XText)node).Value);
-                return textView;
+                return GetTextView(((XText)node).Value);
             }
 
             if (node.NodeType == XmlNodeType.Element)
@@ -146,8 +145,8 @@ namespace DaldeNex.MathPad.Droid
         {
             // Only the first child of the math element is parsed, and First throws when there is
             // none.
-            var doc = MathTree.ParseMathMl(xml.Elements().First().ToString(SaveOptions.DisableFormatting));
-            var mathEditor = MathEditorLayout.Create(_context, doc);
+            var mathTree = MathTree.ParseMathMl(xml.Elements().First().ToString(SaveOptions.DisableFormatting));
+            var mathEditor = MathEditorLayout.Create(_context, mathTree);
             mathEditor.SetBackgroundResource(Resource.Drawable.whiteroundedtag);
             // Padding and margins are in raw pixels.
             mathEditor.SetPadding(4, 3, 4, 3);

@@ -54,8 +54,8 @@ namespace DaldeNex.MathPad.Droid
             y2 = PxDpConverter.ConvertDpToPixel(y2);
             var paint = _paints.GetNonDisposablePaint(pen);
 
-            var @base = 36f;
-            var angle = DegreeToRadian(@base);
+            var sweepAngle = 36f;
+            var angle = DegreeToRadian(sweepAngle);
 
             double a = x2 - x1;
             double b = y2 - y1;
@@ -72,19 +72,17 @@ namespace DaldeNex.MathPad.Droid
 
             var x0 = (x1 + x2) / 2d;
             var y0 = (y1 + y2) / 2d;
-            // xc holds the centre's y and yc holds its x; the RectF and Atan2 below use them in
-            // that swapped order.
-            var xc = y0 + adj * Math.Sin(alpha);
-            var yc = x0 - adj * Math.Cos(alpha);
-            var circle = new RectF((float)(yc - opp), (float)(xc - opp), (float)(yc + opp), (float)(xc + opp));
+            var centreY = y0 + adj * Math.Sin(alpha);
+            var centreX = x0 - adj * Math.Cos(alpha);
+            var circle = new RectF((float)(centreX - opp), (float)(centreY - opp), (float)(centreX + opp), (float)(centreY + opp));
             
             // Start angle is measured from the centre to the start point, in degrees for Canvas.
-            var parAngle = Math.Atan2(y1 - xc, x1 - yc);
+            var parAngle = Math.Atan2(y1 - centreY, x1 - centreX);
             var parAngleDegree = (float)(RadianToDegree(parAngle));
 
             //NOTE: The angle argument of DrawArc method should alwayes be measured clockwise, since we have already..
             //      ..reversed the passed arguments of point (start and end) if needed -> if (direction == MathEditor.Core.SweepDirection.Counterclockwise)
-            Canvas.DrawArc(circle, parAngleDegree, @base, false, paint);
+            Canvas.DrawArc(circle, parAngleDegree, sweepAngle, false, paint);
             //NOTE: Dispose RectF element, since it is IDisposable
             circle.Dispose();
         }
@@ -140,10 +138,10 @@ namespace DaldeNex.MathPad.Droid
         {
             var paint = _paints.GetNonDisposablePaint(pen);
 
-            var xx = Convert.ToSingle(rect.X);
-            xx = PxDpConverter.ConvertDpToPixel(xx);
-            var yy = Convert.ToSingle(rect.Y);
-            yy = PxDpConverter.ConvertDpToPixel(yy);
+            var left = Convert.ToSingle(rect.X);
+            left = PxDpConverter.ConvertDpToPixel(left);
+            var top = Convert.ToSingle(rect.Y);
+            top = PxDpConverter.ConvertDpToPixel(top);
             var xMax = Convert.ToSingle(rect.X + rect.Width);
             xMax = PxDpConverter.ConvertDpToPixel(xMax);
             var yMax = Convert.ToSingle(rect.Y + rect.Height);
@@ -152,12 +150,12 @@ namespace DaldeNex.MathPad.Droid
             if (brush != null)
             {
                 var brushPaint = _paints.GetDisposablePaint(brush);
-                Canvas.DrawRect(xx, yy, xMax, yMax, brushPaint);
+                Canvas.DrawRect(left, top, xMax, yMax, brushPaint);
                 //NOTE: Dispose Paint instance, since it is IDisposable
                 brushPaint.Dispose();
             }
 
-            Canvas.DrawRect(xx, yy, xMax, yMax, paint);
+            Canvas.DrawRect(left, top, xMax, yMax, paint);
         }
 
         /// <summary>
@@ -177,8 +175,8 @@ namespace DaldeNex.MathPad.Droid
         /// </summary>
         public static double? GetParenthesisWidth(double height)
         {
-            var @base = 36f;
-            var angle = DegreeToRadian(@base);
+            var sweepAngle = 36f;
+            var angle = DegreeToRadian(sweepAngle);
 
             var a = 0d;
             var b = height;

@@ -64,8 +64,7 @@ namespace DaldeNex.MathPad.Droid
 			// 4.5 gives 4 and 3.5 gives 4.
 			var stars = Convert.ToByte (_ratingBar.Rating);
 
-			var validateResult = Validate (senderName, message, stars);
-			if (!validateResult)
+			if (!Validate (senderName, message, stars))
 				return;
 
 			// Inputs stay disabled while sending so a second tap can't send the feedback twice.
@@ -169,8 +168,8 @@ namespace DaldeNex.MathPad.Droid
 		private void AskForRatingInGooglePlay ()
 		{
 			var builder = new Android.Support.V7.App.AlertDialog.Builder (this);
-			var dialog = LayoutInflater.Inflate (Resource.Layout.RateDialog, null);
-			builder.SetView (dialog);
+			var dialogView = LayoutInflater.Inflate (Resource.Layout.RateDialog, null);
+			builder.SetView (dialogView);
 			builder.SetNegativeButton (Resource.String.NegativeButtonText, (o, e) => {
 				Finish ();
 			});

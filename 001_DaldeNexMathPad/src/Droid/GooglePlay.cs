@@ -15,8 +15,8 @@ namespace DaldeNex.MathPad.Droid
             Analytics.PostEvent(activity, Analytics.AppRate);
             // The market scheme opens the store app; when it cannot be resolved the catch falls
             // back to the web page.
-            string appPackageName = "market://details?id=" + activity.PackageName;
-            var uri = Uri.Parse(appPackageName);
+            string marketUrl = "market://details?id=" + activity.PackageName;
+            var uri = Uri.Parse(marketUrl);
             var goToMarket = new Intent(Intent.ActionView, uri);
 
             // To count with Play market backstack, After pressing back button,    
@@ -29,7 +29,7 @@ namespace DaldeNex.MathPad.Droid
             }
             catch (System.Exception e)
             {
-                Analytics.OnException($"Unable to open google play store to rate the app. URI \"{appPackageName}\"", e);
+                Analytics.OnException($"Unable to open google play store to rate the app. URI \"{marketUrl}\"", e);
 
                 //There are no google play store, try to open it with regular browser
                 try

@@ -66,13 +66,13 @@ namespace DaldeNex.MathPad.Droid
         {
             try
             {
-                var registrationActivity = new Intent(this, typeof(LoginExternalActivity));
-                registrationActivity.PutExtra("PROVIDER", "VKontakte");
+                var intent = new Intent(this, typeof(LoginExternalActivity));
+                intent.PutExtra("PROVIDER", "VKontakte");
                 if (!string.IsNullOrEmpty(_context))
                 {
-                    registrationActivity.PutExtra("CONTEXT", _context);
+                    intent.PutExtra("CONTEXT", _context);
                 }
-                StartActivity(registrationActivity);
+                StartActivity(intent);
             }
             catch (Exception ex)
             {
@@ -85,14 +85,14 @@ namespace DaldeNex.MathPad.Droid
         {
             try
             {
-                var registrationActivity = new Intent(this, typeof(LoginExternalActivity));
-                registrationActivity.PutExtra("PROVIDER", "Facebook");
+                var intent = new Intent(this, typeof(LoginExternalActivity));
+                intent.PutExtra("PROVIDER", "Facebook");
                 if (!string.IsNullOrEmpty(_context))
                 {
-                    registrationActivity.PutExtra("CONTEXT", _context);
+                    intent.PutExtra("CONTEXT", _context);
                 }
 
-                StartActivity(registrationActivity);
+                StartActivity(intent);
             }
             catch (Exception ex)
             {
@@ -108,8 +108,8 @@ namespace DaldeNex.MathPad.Droid
         {
             try
             {
-                var registrationActivity = new Intent(this, typeof(RegistrationActivity));
-                StartActivity(registrationActivity);
+                var intent = new Intent(this, typeof(RegistrationActivity));
+                StartActivity(intent);
             }
             catch (Exception ex)
             {
@@ -173,14 +173,14 @@ namespace DaldeNex.MathPad.Droid
                     // prefilled next time.
                     _credentialStore.SaveCredentials(userName, password);
                     
-                    var registrationActivity = new Intent(this, typeof(MainActivity));
+                    var intent = new Intent(this, typeof(MainActivity));
                     if (!string.IsNullOrEmpty(_context))
                     {
-                        registrationActivity.PutExtra("CONTEXT", _context);
+                        intent.PutExtra("CONTEXT", _context);
                     }
                     // ClearTask with NewTask drops the earlier screens, so Back cannot return to them.
-                    registrationActivity.AddFlags(ActivityFlags.ClearTask | ActivityFlags.NewTask);
-                    StartActivity(registrationActivity);
+                    intent.AddFlags(ActivityFlags.ClearTask | ActivityFlags.NewTask);
+                    StartActivity(intent);
 
                     // Finishing keeps Back from returning to the login screen.
                     Finish(); //Stop another effort for logging in

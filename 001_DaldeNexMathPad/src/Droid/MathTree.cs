@@ -87,14 +87,14 @@ namespace DaldeNex.MathPad.Droid
                 {
                     var nextSolutionStep = steps[i + 1];
 
-                    var descOperationDto = new Operation(operationType);
+                    var operation = new Operation(operationType);
                     // The explanation is taken from the next step and attached to the operator
                     // leading into it.
                     if (nextSolutionStep.StepExplanation != null && nextSolutionStep.StepExplanation.IsSupported())
                     {
-                        descOperationDto.Properties.Add("Explanation", new SolutionExplanation(solutionStep, nextSolutionStep, operationType));
+                        operation.Properties.Add("Explanation", new SolutionExplanation(solutionStep, nextSolutionStep, operationType));
                     }
-                    mathTreeElement.Elements.Add(descOperationDto);
+                    mathTreeElement.Elements.Add(operation);
                 }
             }
             return mathTreeElement;

@@ -443,12 +443,12 @@ namespace DaldeNex.MathPad.Droid.UiBuilders
                 // mathTree and the chat.
                 _inputMathEditor.MathEditorView.MathTree = new Leaf();
                 
-                string problemSolution = this._currentProblemMathTree.SaveMathMl(false);
+                string problemMathMl = this._currentProblemMathTree.SaveMathMl(false);
                 string userSolutionMathMl = userMathTree.SaveMathMl(false);
                 // Two cases are caught locally, with no service call: an answer that only restates
                 // the problem, and one that repeats an earlier step. Both are compared as MathML
                 // text ignoring case.
-                if (string.Equals(problemSolution, userSolutionMathMl, StringComparison.InvariantCultureIgnoreCase))
+                if (string.Equals(problemMathMl, userSolutionMathMl, StringComparison.InvariantCultureIgnoreCase))
                 {
                     _chatbot.OnUserSolutionEqualsProblem();
                 }
