@@ -51,11 +51,11 @@ namespace DaldeNex.MathPad
         /// </summary>
         public override void OnDraw(Canvas canvas)
         {
-            var paint = new Paint
+            var numberKeyPaint = new Paint
             {
                 Color = new Color(ContextCompat.GetColor(Context, Resource.Color.dark2))
             };
-            var paint2 = new Paint
+            var labelPaint = new Paint
             {
                 TextAlign = Paint.Align.Center,
                 TextSize = Resources.GetDimensionPixelSize(Resource.Dimension.key_text_size),
@@ -73,48 +73,48 @@ namespace DaldeNex.MathPad
                 // Checking for codes first keeps First() from throwing on a key that has none.
                 if (key.Codes.Any() && _numberKeys.Contains(key.Codes.First()))
                 {
-                    canvas.DrawRect(key.X, key.Y, key.X + key.Width, key.Y + key.Height, paint);
+                    canvas.DrawRect(key.X, key.Y, key.X + key.Width, key.Y + key.Height, numberKeyPaint);
                 }
 
                 if (key.Pressed)
                 {
                     // This is drawn after the number background so the highlight covers it.
-                    var paint3 = new Paint { Color = new Color(ContextCompat.GetColor(Context, Resource.Color.highlight)) };
-                    canvas.DrawRect(key.X, key.Y, key.X + key.Width, key.Y + key.Height, paint3);
-                    paint3.Dispose();
+                    var pressedKeyPaint = new Paint { Color = new Color(ContextCompat.GetColor(Context, Resource.Color.highlight)) };
+                    canvas.DrawRect(key.X, key.Y, key.X + key.Width, key.Y + key.Height, pressedKeyPaint);
+                    pressedKeyPaint.Dispose();
                 }
 
                 if (key.Label != null)
                 {
-                    var textSize = DroidMeasuringContext.GetTextSize(key.Label.ToString(), paint2);
+                    var textSize = DroidMeasuringContext.GetTextSize(key.Label.ToString(), labelPaint);
                     // Italic is used for these labels and for any key with a code from 29 to 54.
-                    // paint2 is shared across keys, so every other key resets the typeface.
+                    // labelPaint is shared across keys, so every other key resets the typeface.
                     if (key.Label.ToString() == "abc" ||
                         key.Label.ToString() == "log" ||
                         key.Label.ToString() == "ln" ||
-                        key.Codes.Any(e => e >= 29 && e <= 54))
+                        key.Codes.Any(e => e >= (int)Keycode.A && e <= (int)Keycode.Z))
                     {
-                        paint2.SetTypeface(Paints.Italic ?? Typeface.Create(Typeface.Serif, TypefaceStyle.Italic));
+                        labelPaint.SetTypeface(Paints.Italic ?? Typeface.Create(Typeface.Serif, TypefaceStyle.Italic));
                     }
                     else
                     {
-                        paint2.SetTypeface(Typeface.Create(Typeface.Serif, TypefaceStyle.Normal));
+                        labelPaint.SetTypeface(Typeface.Create(Typeface.Serif, TypefaceStyle.Normal));
                     }
                     // The baseline is moved down by half the measured text height so the label
                     // sits vertically centred.
-                    canvas.DrawText(key.Label.ToString(), key.X + key.Width / 2, key.Y + key.Height / 2 + Convert.ToSingle(textSize.Size.Height / 2), paint2);
+                    canvas.DrawText(key.Label.ToString(), key.X + key.Width / 2, key.Y + key.Height / 2 + Convert.ToSingle(textSize.Size.Height / 2), labelPaint);
                     string tip = null;
                     // A tip is set only when every code equals the value. All() is true for a key
                     // with no codes, so such a key ends up with ":".
-                    if (key.Codes.All(e => e == 100004))
+                    if (key.Codes.All(e => e == (int)CustomKeyCodes.Greater))
                     {
                         tip = "≥";
                     }
-                    if (key.Codes.All(e => e == 100005))
+                    if (key.Codes.All(e => e == (int)CustomKeyCodes.Less))
                     {
                         tip = "≤";
                     }
-                    if (key.Codes.All(e => e == 154))
+                    if (key.Codes.All(e => e == (int)Keycode.NumpadDivide))
                     {
                         tip = ":";
                     }
@@ -134,8 +134,8 @@ namespace DaldeNex.MathPad
                     key.Icon.Draw(canvas);
                 }
             }
-            paint.Dispose();
-            paint2.Dispose();
+            numberKeyPaint.Dispose();
+            labelPaint.Dispose();
             tipPaint.Dispose();
         }
 

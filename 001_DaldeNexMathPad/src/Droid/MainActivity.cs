@@ -82,11 +82,11 @@ namespace DaldeNex.MathPad.Droid
 		/// These custom codes sit far above Android's built-in key codes, so OnKeyPressed can tell
 		/// them apart from ordinary keys. They must stay distinct from one another.
 		/// </summary>
-		private const Keycode HelpKeyCode = (Keycode)200000;
-		private const Keycode SwitchKeyboardKeyCode = (Keycode)200001;
-		private const Keycode AlternativeKeyboardKeyCode = (Keycode)200002;
-		private const Keycode RestoreKeyboardKeyCode = (Keycode)200003;
-		private const Keycode ExamplesKeyCode = (Keycode)200004;
+		private const Keycode HelpKeyCode = (Keycode)CustomKeyCodes.Help;
+		private const Keycode SwitchKeyboardKeyCode = (Keycode)CustomKeyCodes.ChangeKeyboardLayout;
+		private const Keycode AlternativeKeyboardKeyCode = (Keycode)CustomKeyCodes.HideKeyboad;
+		private const Keycode RestoreKeyboardKeyCode = (Keycode)CustomKeyCodes.ShowKeyboad;
+		private const Keycode ExamplesKeyCode = (Keycode)CustomKeyCodes.ShowExamples;
 
 		#endregion
 
@@ -149,8 +149,8 @@ namespace DaldeNex.MathPad.Droid
 			}	
 
 			// The inbox item starts hidden. LoadUserChatInfoAsync shows it once chats are loaded.
-			var idInbox = _navigationView.Menu.FindItem(Resource.Id.nav_inbox);
-			idInbox?.SetVisible(false);
+			var inboxItem = _navigationView.Menu.FindItem(Resource.Id.nav_inbox);
+			inboxItem?.SetVisible(false);
 
 			if (Global.CurrentUser != null)
 			{
@@ -409,7 +409,7 @@ namespace DaldeNex.MathPad.Droid
 			drawerToggle.SyncState();
 		}
 
-		private void ImageViewOnClick(object sender1, EventArgs eventArgs)
+		private void ImageViewOnClick(object sender, EventArgs eventArgs)
 		{
 			var intent = new Intent(this, typeof(UserSettingsActivity));
 			StartActivityForResult(intent, UserSettingCode);

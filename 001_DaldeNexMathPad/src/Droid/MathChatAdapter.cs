@@ -302,11 +302,11 @@ namespace DaldeNex.MathPad.Droid
                     _activity.Resources.DisplayMetrics.Density;
                 // Each alternative result adds a title followed by its formula, parsed from
                 // MathMl. The title's bottom margin is 5 dp converted to pixels.
-                foreach (var secondarypath in chatMessage.SolverResult.AlternativeResults)
+                foreach (var alternativeResult in chatMessage.SolverResult.AlternativeResults)
                 {
                     var altertativeSolverTitle = new TextView(_activity);
                     altertativeSolverTitle.TextSize = textSize;
-                    altertativeSolverTitle.Text = secondarypath.Name;
+                    altertativeSolverTitle.Text = alternativeResult.Name;
 
                     var paramsTitle = new  LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent,
                         ViewGroup.LayoutParams.WrapContent);
@@ -319,7 +319,7 @@ namespace DaldeNex.MathPad.Droid
                  
                     mathEditor.MathEditorView.TextSize = textSize;
                     mathEditor.MathEditorView.MathTree =
-                        MathTree.ParseMathMl(secondarypath.MathMl);
+                        MathTree.ParseMathMl(alternativeResult.MathMl);
 
                     var paramMath = new  LinearLayout.LayoutParams( ViewGroup.LayoutParams.WrapContent,
                         ViewGroup.LayoutParams.WrapContent);
@@ -451,7 +451,7 @@ namespace DaldeNex.MathPad.Droid
         {
             // API 24 and later need the flags overload of FromHtml; legacy mode keeps the older
             // parsing behaviour.
-            if ((int)Build.VERSION.SdkInt >= 24) //Build.VERSION_CODES.N)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
             {
                 text.TextFormatted = Html.FromHtml(html, FromHtmlOptions.ModeLegacy);
             }

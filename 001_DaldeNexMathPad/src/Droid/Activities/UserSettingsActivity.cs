@@ -88,7 +88,7 @@ namespace DaldeNex.MathPad.Droid.Activities
             SupportActionBar.SetHomeButtonEnabled(true);
             SetTitle(Resource.String.Account);
 
-            layout = (CoordinatorLayout)FindViewById<CoordinatorLayout>(Resource.Id.userSettingsLayout);
+            layout = FindViewById<CoordinatorLayout>(Resource.Id.userSettingsLayout);
 
             // With no current user nothing is filled in and no click handler is attached, so
             // _imageView stays null.
@@ -263,7 +263,7 @@ namespace DaldeNex.MathPad.Droid.Activities
             try
             {
                 // Below API 23 permissions are granted at install, so no runtime check is needed.
-                if ((int)Build.VERSION.SdkInt < 23)
+                if (Build.VERSION.SdkInt < BuildVersionCodes.M)
                 {
                     action();
                 }
@@ -296,7 +296,7 @@ namespace DaldeNex.MathPad.Droid.Activities
             _file.SetReadable(true);
             Android.Net.Uri outputFileUri;
 
-            if ((int)Build.VERSION.SdkInt >= 24)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
             {
                 //  Android 7.0+
                 outputFileUri = FileProvider.GetUriForFile(this, Application.Context.PackageName + ".provider", _file);
@@ -344,8 +344,7 @@ namespace DaldeNex.MathPad.Droid.Activities
             base.OnActivityResult(requestCode, resultCode, data);
             try
             {
-                // A result code of -1 is Result.Ok.
-                if (requestCode == PickImageId && (int)resultCode == -1 && data != null)
+                if (requestCode == PickImageId && resultCode == Result.Ok && data != null)
                 {
                     // The view shows the full decoded bitmap; only the uploaded bytes are
                     // compressed.
@@ -434,9 +433,7 @@ namespace DaldeNex.MathPad.Droid.Activities
             // Now we will load the image and have BitmapFactory resize it for us.
             options.InSampleSize = inSampleSize;
             options.InJustDecodeBounds = false;
-            Bitmap resizedBitmap = BitmapFactory.DecodeFile(fileName, options);
-
-            return resizedBitmap;
+            return BitmapFactory.DecodeFile(fileName, options);
         }
 
         /// <summary>

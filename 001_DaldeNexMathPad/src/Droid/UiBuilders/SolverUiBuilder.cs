@@ -79,7 +79,7 @@ namespace DaldeNex.MathPad.Droid.UiBuilders
 
                 _context.StartActivity(Intent.CreateChooser(sendIntent, _context.GetString(Resource.String.MainActivity_ShareTitle)));
 
-                Analytics.PostEvent(_context, "app_share");
+                Analytics.PostEvent(_context, Analytics.AppShare);
             }
             catch (Exception ex)
             {
@@ -527,9 +527,9 @@ namespace DaldeNex.MathPad.Droid.UiBuilders
             {
                 _showcaseView.SetTarget(new ViewTarget(_keyboardView));
 
-                var keyEquals = _keyboardView.Keyboard.Keys.FirstOrDefault(e => e.Codes.Contains(keyCode));
+                var key = _keyboardView.Keyboard.Keys.FirstOrDefault(e => e.Codes.Contains(keyCode));
 
-                if (keyEquals != null)
+                if (key != null)
                 {
                     var keyboardCoordinates = new int[2];
                     _keyboardView.GetLocationInWindow(keyboardCoordinates);
@@ -537,8 +537,8 @@ namespace DaldeNex.MathPad.Droid.UiBuilders
                     // Key X and Y are relative to the keyboard view, so the keyboard's window
                     // position is added; a key at X=40 with width 80 on a keyboard at x=0 gives a
                     // target at x=80.
-                    var x = keyEquals.X + (keyEquals.Width / 2) + keyboardCoordinates[0];
-                    var y = keyEquals.Y + (keyEquals.Height / 2) + keyboardCoordinates[1];
+                    var x = key.X + (key.Width / 2) + keyboardCoordinates[0];
+                    var y = key.Y + (key.Height / 2) + keyboardCoordinates[1];
                     _showcaseView.SetTarget(new PointTarget(x, y));
                     return true;
                 }
@@ -566,7 +566,7 @@ namespace DaldeNex.MathPad.Droid.UiBuilders
                 // once the overlay is gone.
                 _onFinish();
 
-                Analytics.PostEvent(_context, "showcase_completed");
+                Analytics.PostEvent(_context, Analytics.ShowcaseCompletedEvent);
             }
         }
 
