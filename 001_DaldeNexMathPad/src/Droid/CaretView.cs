@@ -193,10 +193,10 @@ namespace DaldeNex.MathPad.Droid
 			{
 				var rect = selectionPoint.GetCaretRect();
 				_caretRectangle = new RectF(
-					Convert.ToSingle(PxDpConverter.ConvertDpToPixel(Convert.ToSingle(rect.X))),
-					Convert.ToSingle(PxDpConverter.ConvertDpToPixel(Convert.ToSingle(rect.Top))),
-					Convert.ToSingle(PxDpConverter.ConvertDpToPixel(Convert.ToSingle(rect.X + rect.Width + 1))),
-					Convert.ToSingle(PxDpConverter.ConvertDpToPixel(Convert.ToSingle(rect.Y + rect.Height + 1)))
+					PxDpConverter.ConvertDpToPixel(Convert.ToSingle(rect.X)),
+					PxDpConverter.ConvertDpToPixel(Convert.ToSingle(rect.Top)),
+					PxDpConverter.ConvertDpToPixel(Convert.ToSingle(rect.X + rect.Width + 1)),
+					PxDpConverter.ConvertDpToPixel(Convert.ToSingle(rect.Y + rect.Height + 1))
 				);
 			}
 			else

@@ -68,12 +68,7 @@ namespace DaldeNex.MathPad.Droid
 		{
 			// The blocking API call runs on the thread pool; the await resumes on the UI thread,
 			// where the adapter is set.
-			var result = await Task.Run (() => {
-				var examples = Global.Api.GetMathProblemExamples ();
-				return examples;
-			});
-
-			return result;
+			return await Task.Run (() => Global.Api.GetMathProblemExamples ());
 		}
 
 		public override bool OnKeyDown(Keycode keyCode, KeyEvent e)
@@ -133,9 +128,7 @@ namespace DaldeNex.MathPad.Droid
 			var entity = _items[position];
 
 			View view;
-			var hasValue = _views.TryGetValue (entity, out view);
-
-			if (hasValue)
+			if (_views.TryGetValue (entity, out view))
 				return view;
 
 			view = _context.LayoutInflater.Inflate(Resource.Layout.ExamplesItem, null);

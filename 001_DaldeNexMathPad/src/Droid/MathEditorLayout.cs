@@ -112,14 +112,12 @@ namespace DaldeNex.MathPad.Droid
 			// tree.
 			float touchX = e.GetX() - _mathEditorView.GetX();
 			float touchY = e.GetY() - _mathEditorView.GetY();
-			float pixelX = touchX;
-			float pixelY = touchY;
 
 			var topLeftAbs = _mathEditorView.MathTree.GetAbsolutePosition();
 
 			// The click is converted to dp because the tree measures its layout in dp.
 			if (_mathEditorView.MathTreeBuilderListener is MathTreeBuilderListener mathTreeBuilderListener &&
-				mathTreeBuilderListener.HandleClick(new Point(PxDpConverter.ConvertPixelsToDp(pixelX), PxDpConverter.ConvertPixelsToDp(pixelY))))
+				mathTreeBuilderListener.HandleClick(new Point(PxDpConverter.ConvertPixelsToDp(touchX), PxDpConverter.ConvertPixelsToDp(touchY))))
 			{
 				baseResult = true;
 			}
@@ -133,7 +131,7 @@ namespace DaldeNex.MathPad.Droid
 					var arguments = new HandleArguments(selection);
 
 					// Compares the touch, in dp, with the tree's position and width, which are in dp.
-					if (PxDpConverter.ConvertPixelsToDp(pixelX) >= topLeftAbs.X + mathTree.Size.Width)
+					if (PxDpConverter.ConvertPixelsToDp(touchX) >= topLeftAbs.X + mathTree.Size.Width)
 						arguments.SetSelection(mathTree, CaretLocations.After);
 					else
 						arguments.SetSelection(mathTree, CaretLocations.Before);

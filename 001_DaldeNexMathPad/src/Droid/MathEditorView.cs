@@ -26,7 +26,7 @@ namespace DaldeNex.MathPad.Droid
         /// The set of custom key codes that ProcessKeyDown accepts alongside printing keys and the
         /// two delete keys.
         /// </summary>
-        static readonly CustomKeyCodes[] CustomKeyCodes = ((CustomKeyCodes[])Enum.GetValues(typeof(CustomKeyCodes))).Cast<CustomKeyCodes>().ToArray();
+        static readonly CustomKeyCodes[] CustomKeyCodes = (CustomKeyCodes[])Enum.GetValues(typeof(CustomKeyCodes));
 
         private DroidDrawingContext _lastDroidDrawingContext;
         private IMathTreeElement _mathTree;
@@ -491,15 +491,13 @@ namespace DaldeNex.MathPad.Droid
                 // A tap asks for focus first, so the caret shows before the tap is turned into a
                 // selection.
                 base.RequestFocusFromTouch();
-                var floatX = e.GetX();
-                var floatY = e.GetY();
-                var x = floatX;
-                var y = floatY;
+                var x = e.GetX();
+                var y = e.GetY();
                 var mathTree = this.MathTree;
                 if (mathTree != null)
                 {
-                    var dpX = PxDpConverter.ConvertPixelsToDp(Convert.ToSingle(x));
-                    var dpY = PxDpConverter.ConvertPixelsToDp(Convert.ToSingle(y));
+                    var dpX = PxDpConverter.ConvertPixelsToDp(x);
+                    var dpY = PxDpConverter.ConvertPixelsToDp(y);
                     using (var selectionTracking = new SelectionTracking(this.Selection))
                     {
                         var handleArgs = new HandleArguments(selectionTracking);
@@ -566,7 +564,7 @@ namespace DaldeNex.MathPad.Droid
                 var size = new Size(paint.MeasureText(text), Math.Abs(metrix.Ascent) + Math.Abs(metrix.Descent));
                 size.Height = PxDpConverter.ConvertPixelsToDp(Convert.ToSingle(size.Height));
                 size.Width = PxDpConverter.ConvertPixelsToDp(Convert.ToSingle(size.Width));
-                double baseline = PxDpConverter.ConvertPixelsToDp(Convert.ToSingle(Math.Abs(metrix.Ascent)));
+                double baseline = PxDpConverter.ConvertPixelsToDp(Math.Abs(metrix.Ascent));
                 return new TextSize { Size = size, Baseline = baseline };
             }
         }

@@ -82,7 +82,7 @@ namespace DaldeNex.MathPad.Droid
 				catch (Java.Lang.RuntimeException)
 				{
 					// https://issuetracker.google.com/issues/37112422
-					// java.lang.RuntimeException: Canvas: trying to draw too large(2937960bytes) bitmap. on Android Marmelov
+					// java.lang.RuntimeException: Canvas: trying to draw too large(2937960bytes) bitmap. on Android Marshmallow
 					// I use java.lang.RuntimeException: Canvas: trying to use a recycled bitmap ~ Background for TextView. Cannot text background margin
 
 					// See Also: https://stackoverflow.com/questions/11957733/java-lang-runtimeexception-canvas-trying-to-use-a-recycled-bitmap-android-graph
@@ -108,10 +108,10 @@ namespace DaldeNex.MathPad.Droid
 			{
 				var rect = _selection.GetSelectionRect();
 				_selectionRectangle = new RectF(
-					Convert.ToSingle(PxDpConverter.ConvertDpToPixel(Convert.ToSingle(rect.X))),
-					Convert.ToSingle(PxDpConverter.ConvertDpToPixel(Convert.ToSingle(rect.Top))),
-					Convert.ToSingle(PxDpConverter.ConvertDpToPixel(Convert.ToSingle(rect.X + rect.Width + 1))),
-					Convert.ToSingle(PxDpConverter.ConvertDpToPixel(Convert.ToSingle(rect.Y + rect.Height + 1)))
+					PxDpConverter.ConvertDpToPixel(Convert.ToSingle(rect.X)),
+					PxDpConverter.ConvertDpToPixel(Convert.ToSingle(rect.Top)),
+					PxDpConverter.ConvertDpToPixel(Convert.ToSingle(rect.X + rect.Width + 1)),
+					PxDpConverter.ConvertDpToPixel(Convert.ToSingle(rect.Y + rect.Height + 1))
 				);
 			}
 			else
